@@ -1,0 +1,4 @@
+public partial class QInput
+{
+    protected global::System.Web.UI.WebControls.PlaceHolder placeHolderInput;
+}

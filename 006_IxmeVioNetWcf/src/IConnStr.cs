@@ -1,0 +1,88 @@
+using System;
+
+namespace IxmeVio.Net.Wcf
+{
+    /// <summary>
+    /// Holds one set of connection settings; ConnString turns them into one "key=value;..." text
+    /// and reads them back.
+    /// </summary>
+    public class IConnStr
+    {
+        internal string __type = "sql";
+        internal string __host = "localhost";
+        internal string __db = "master";
+        internal string __user = "sa";
+        /// <summary>
+        /// Unset, so ConnString writes "Password=" with nothing after it.
+        /// </summary>
+        internal string __pass;
+        internal string __url = "http://localhost:8088/IxmeVio.svc";
+
+        internal void CloneTo(IConnStr t)
+        {
+            t.__type = __type;
+            t.__host = __host;
+            t.__db = __db;
+            t.__user = __user;
+            t.__pass = __pass;
+            t.__url = __url;
+        }
+
+        internal void CloneFrom(IConnStr t)
+        {
+            __type = t.__type;
+            __host = t.__host;
+            __db = t.__db;
+            __user = t.__user;
+            __pass = t.__pass;
+            __url = t.__url;
+        }
+
+        internal string ConnString
+        {
+            get
+            {
+                return string.Format("DotNetDBType={0};Data Source={1};Initial Catalog={2};User ID={3};Password={4};URL={5}",
+                    __type, __host, __db, __user, __pass, __url);
+            }
+            set
+            {
+                // Splitting on ';' and '=' has no escaping, so a password containing ';' or '=' is
+                // cut short when read back.
+                string[] ss = value.Split(";".ToCharArray());
+                foreach (string s in ss)
+                {
+                    // The key is matched by substring, not equality, so a part whose value
+                    // contains e.g. "URL" also sets that field; keys not present leave their field
+                    // unchanged.
+                    string[] ss2 = s.Split("=".ToCharArray());
+                    if (s.IndexOf("DotNetDBType") >= 0)
+                    {
+                        // A part with no '=' sets the field to empty.
+                        __type = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                    if (s.IndexOf("Data Source") >= 0)
+                    {
+                        __host = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                    if (s.IndexOf("Initial Catalog") >= 0)
+                    {
+                        __db = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                    if (s.IndexOf("User ID") >= 0)
+                    {
+                        __user = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                    if (s.IndexOf("Password") >= 0)
+                    {
+                        __pass = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                    if (s.IndexOf("URL") >= 0)
+                    {
+                        __url = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                    }
+                }
+            }
+        }
+    }
+}
