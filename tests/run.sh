@@ -1,0 +1,33 @@
+#!/usr/bin/env bash
+# The one test command: builds, starts what the tests need on 127.0.0.1, runs every test,
+# prints "N passed, N failed" and stops what it started (by process id).
+set -u
+cd "$(dirname "$0")/.."
+ROOT=$(pwd)
+export MONO_IOMAP=all
+export PORTAL_PORT=${PORTAL_PORT:-8081} QINPUT_PORT=${QINPUT_PORT:-8082} SQL_PORT=${SQL_PORT:-14330}
+LOGS=${LOGS:-/tmp/backend-tests}; mkdir -p "$LOGS"
+pids=()
+stop_all() { for p in "${pids[@]}"; do kill -- "-$p" 2>/dev/null || kill "$p" 2>/dev/null; done; }
+trap stop_all EXIT
+start() { # start NAME CMD...: runs CMD in its own process group, logs to $LOGS/NAME.log
+  local name=$1; shift
+  setsid "$@" >"$LOGS/$name.log" 2>&1 & pids+=($!)
+}
+
+dotnet build BackEnd.slnx -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
+
+# A display for the WinForms tests.
+export DISPLAY=${DISPLAY:-:99}
+start xvfb Xvfb "$DISPLAY" -screen 0 1280x1024x24
+
+# --- services (each part adds its own start line here) ---
+
+sleep 3
+dotnet test BackEnd.slnx --no-build -nologo 2>&1 | tee "$LOGS/test.log"
+rc=${PIPESTATUS[0]}
+line=$(grep -E "^(Passed|Failed)!" "$LOGS/test.log" | tail -1)
+passed=$(echo "$line" | sed -E 's/.*Passed: *([0-9]+).*/\1/'); failed=$(echo "$line" | sed -E 's/.*Failed: *([0-9]+),.*/\1/')
+[ -n "$line" ] || { passed=0; failed=1; }
+echo "$passed passed, $failed failed"
+exit $rc
