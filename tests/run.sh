@@ -22,6 +22,12 @@ export DISPLAY=${DISPLAY:-:99}
 start xvfb Xvfb "$DISPLAY" -screen 0 1280x1024x24
 
 # --- services (each part adds its own start line here) ---
+start portal bash scripts/serve-site.sh portal "$PORTAL_PORT"
+# The portal once more, its QProtel.config without the QUsers node (sign-in is skipped).
+export PORTAL_NOUSERS_PORT=${PORTAL_NOUSERS_PORT:-8091}
+rm -rf "$LOGS/portal-nousers"; cp -r portal "$LOGS/portal-nousers"
+sed -i '/<QUsers>/,/<\/QUsers>/d' "$LOGS/portal-nousers/QProtel.config"
+start portal-nousers bash scripts/serve-site.sh "$LOGS/portal-nousers" "$PORTAL_NOUSERS_PORT"
 
 sleep 3
 dotnet test BackEnd.slnx --no-build -nologo 2>&1 | tee "$LOGS/test.log"

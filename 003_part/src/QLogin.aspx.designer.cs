@@ -1,0 +1,4 @@
+public partial class QLogin
+{
+    protected global::System.Web.UI.WebControls.Login Login1;
+}

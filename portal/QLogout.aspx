@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="QLogout.aspx.cs" Inherits="QLogout" %>
