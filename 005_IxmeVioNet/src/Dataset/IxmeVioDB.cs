@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using IxmeVio.Net.IxmeVioDB;
 using IxmeVio.Net.IData;
 using System.Data.OleDb;
 using System.Data.SqlClient;

@@ -32,7 +32,7 @@ namespace IxmeVio.Net.InputBase
 
         Hashtable TdWidth = new Hashtable();
 
-        IExport __export = QHelper.CreateExportClass();
+        IExport __export = Report.QHelper.CreateExportClass();
 
         /// <summary>
         /// The default grid is 4 columns 100 wide and 10 rows 20 high; it is used when the XML has

@@ -9,7 +9,7 @@ namespace IxmeVio.Net.InputCS
     /// <summary>
     /// Input的帮助类，用于构建常用窗体。
     /// </summary>
-    public class InputHelper : QHelper
+    public class InputHelper : IxmeVio.Net.InputLib.QHelper
     {
         /// <summary>
         /// 在创建编辑控件之前
@@ -77,7 +77,7 @@ namespace IxmeVio.Net.InputCS
 
                 // Child displays save only after the main record is written, so they can use its
                 // key values.
-                foreach (QHelper.IFieldDisplay display in this.FieldDisplays.Values)
+                foreach (IxmeVio.Net.InputLib.QHelper.IFieldDisplay display in this.FieldDisplays.Values)
                 {
                     display.DataSave();
                 }

@@ -81,7 +81,7 @@ namespace IxmeVio.Net.List
 		public string ConnStr 
 		{
 			get { return String.Empty; }
-			set {}
+			set { long h; if (long.TryParse(value, out h)) listview = Control.FromHandle(new IntPtr(h)) as ListView; }
 		}
 		public string DRIVER 
 		{

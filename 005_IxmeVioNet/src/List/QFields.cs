@@ -20,7 +20,7 @@ namespace IxmeVio.Net.List
             }
         }
 
-        public IxmeVio.Net.IData.IQField this[object  vIndex]
+        public global::IxmeVio.Net.IData.IQField this[object  vIndex]
         {
             get 
             {

@@ -128,7 +128,7 @@ namespace IxmeVio.Net.Report {
         //打印
         [DispId(18)]IExportPrint ExportPrint { [DispId(18)]get; }
 
-        [DispId(19)]IQChart FindFirstChart();
+        [DispId(19)]IQPie FindFirstChart();
 
         [DispId(20)]IExport1 Export1 { [DispId(20)]get; }
 

@@ -21,14 +21,14 @@ namespace IxmeVio.Net.Report
             return exp;
         }
 
-        public static IQChart CreatePieChart()
+        public static IQPie CreatePieChart()
         {
             string err = "创建QReport.Export对象失败，可能是QReport.dll没注册引起的。";
             Type tp = Type.GetTypeFromProgID("QReport.QPie");
             if (tp == null)
                 throw new Exception(err);
             object obj = Activator.CreateInstance(tp);
-            IQChart exp = obj as IQChart;
+            IQPie exp = obj as IQPie;
             if (exp == null)
                 throw new Exception(err);
             return exp;
