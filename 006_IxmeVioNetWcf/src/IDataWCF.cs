@@ -17,5 +17,7 @@ namespace IxmeVio.Net.Wcf
         void ExecuteNonQuery(string sql,out string strError);
         [OperationContract]
         bool IsOracle();
+        [OperationContract]
+        void DataTableUpdate(DataTable table, string sql, out string strError);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IQData;
+using IxmeVio.Net.IData;
 using System.Data;
 using IxmeVio.Net.Dataset;
 
@@ -51,7 +51,7 @@ namespace IxmeVio.Net.Wcf
             get { return "IxmeVio.Net.Wcf.Data"; }
         }
 
-        public IQData.IQRecordset Execute(string sSQL)
+        public IQRecordset Execute(string sSQL)
         {
             if (client == null)
                 return null;
@@ -69,7 +69,7 @@ namespace IxmeVio.Net.Wcf
             DataTable dt=dataset.Tables[0];
             if (dt==null)
                 return null;
-            return new QTable(dt);
+            return new QTable1(this, sSQL, dt);
         }
 
         public void ExecuteNonQuery(string sSQL)
@@ -170,7 +170,7 @@ namespace IxmeVio.Net.Wcf
             }
         }
 
-        public string get_TableName(int nItemNo)
+        public string GetTableName(int nItemNo)
         {
             if (client == null)
                 return string.Empty;
@@ -180,6 +180,24 @@ namespace IxmeVio.Net.Wcf
             if (nItemNo >= __tables.Count)
                 return string.Empty;
             return __tables[nItemNo];
+        }
+
+        public DataSet ToDataSet()
+        {
+            return global::IxmeVio.Net.IData.QHelper.ConnToDataset(this);
+        }
+
+        //QTable1.Update: 把修改写回服务端
+        public void DataTableUpdate(DataTable tb, string sql)
+        {
+            if (client == null)
+                return;
+            string strError = string.Empty;
+            client.DataTableUpdate(tb, sql, out strError);
+            if (!String.IsNullOrEmpty(strError))
+            {
+                throw new Exception("WCF服务端出错:" + strError);
+            }
         }
     }
 }

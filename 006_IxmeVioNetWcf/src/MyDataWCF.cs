@@ -155,5 +155,29 @@ namespace IxmeVio.Net.Wcf
                 return Global.Database.CnnType == "Oracle";
             }
         }
+
+        public void DataTableUpdate(DataTable table, string sql, out string strError)
+        {
+            if (Global.IsWorkAsClient)
+            {
+                base.Channel.DataTableUpdate(table, sql, out strError);
+                return;
+            }
+            strError = string.Empty;
+            if (Global.Database == null)
+                return;
+            try
+            {
+                Global.Database.DataTableUpdate(table, sql);
+                string msg = string.Format("[{0}]ok:update {1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), sql);
+                System.Console.WriteLine(msg);
+            }
+            catch (Exception ex)
+            {
+                string msg = string.Format("[{0}]Error:update {1}\n{2}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), sql, ex.Message);
+                System.Console.WriteLine(msg);
+                strError = ex.Message;
+            }
+        }
     }
 }

@@ -4,7 +4,7 @@ namespace IxmeVio.Net.Wcf
 {
     [ComVisible(true)]
     [ProgId("IxmeVio.Net.Wcf.QTable")]
-    class QTable1 : IxmeVio.Net.Dataset.QTable
+    class QTable1 : global::IxmeVio.Net.Dataset.QTable
     {
         private IxmeVio __qdb = null;
         public QTable1(IxmeVio qdb, string sSQL, DataTable t) : base(sSQL, t)
@@ -13,14 +13,14 @@ namespace IxmeVio.Net.Wcf
         }
         public override void Update()
         {
-            // Pending changes in __ntable take precedence; the full __datatable is written only
+            // Pending changes in __newdatatable take precedence; the full __datatable is written only
             // when no pending table exists. Without __qdb nothing is written.
-            if (__qdb != null && __ntable != null)
-                __qdb.DataTableUpdate(__ntable, __sql);
+            if (__qdb != null && __newdatatable != null)
+                __qdb.DataTableUpdate(__newdatatable, __sql);
             else if (__qdb != null && __datatable != null)
                 __qdb.DataTableUpdate(__datatable, __sql);
             // Cleared even when nothing was written, so a later Update falls back to __datatable.
-            __ntable = null;
+            __newdatatable = null;
         }
     }
 }
