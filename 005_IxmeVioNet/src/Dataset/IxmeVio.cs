@@ -210,7 +210,7 @@ namespace IxmeVio.Net.Dataset
                 s = s.ToLower();
                 if (sSQL.IndexOf(s) >= 0)
                 {
-                    return dt.Rows[0][0];
+                    return dt.Rows[0][s];
                 }
             }
             return null;

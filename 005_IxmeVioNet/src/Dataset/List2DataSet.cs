@@ -229,7 +229,7 @@ namespace IxmeVio.Net.Dataset
         {
             // Only properties whose type comes from the core library (int, string, DateTime and
             // the like) become columns. Properties of custom types are skipped.
-            if (!value.PropertyType.Module.ScopeName.Equals("CommonLanguageRuntimeLibrary", StringComparison.InvariantCultureIgnoreCase))
+            if (!value.PropertyType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase))
             {
                 return null;
             }
