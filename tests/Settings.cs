@@ -14,6 +14,6 @@ namespace BackEnd.Tests
         public static string PortalUrl { get { return "http://127.0.0.1:" + Get("PORTAL_PORT", "8081") + "/"; } }
         public static string QInputUrl { get { return "http://127.0.0.1:" + Get("QINPUT_PORT", "8082") + "/"; } }
         public static string SqlPort { get { return Get("SQL_PORT", "14330"); } }
-        public static string Root { get { return System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..")); } }
+        public static string Root { get { return System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..")); } }
     }
 }
