@@ -249,7 +249,9 @@ namespace IxmeVio.Net.CSCore
             Graphics g = Graphics.FromImage(bmp0);
             if (fillwhite)
                 g.FillRectangle(Brushes.White, 0, 0, bmp0.Width, bmp0.Height);
-            oPrint0.Draw((int)g.GetHdc(),1);
+            IntPtr hdc = g.GetHdc();
+            oPrint0.Draw((int)hdc,1);
+            g.ReleaseHdc(hdc);
             g.Dispose();
         }
 

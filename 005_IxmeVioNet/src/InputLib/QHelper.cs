@@ -1149,8 +1149,9 @@ namespace IxmeVio.Net.InputLib
         /// <returns></returns>
         public static Net.InputLib.InputLib CreateInputCoreClass()
         {
-            System.Type t = System.Type.GetTypeFromProgID("QReport.Input");
-            Net.InputLib.InputLib lib = System.Activator.CreateInstance(t) as Net.InputLib.InputLib;
+            object o = null;
+            try { o = Microsoft.VisualBasic.Interaction.CreateObject("QReport.Input"); } catch (Exception) { }
+            Net.InputLib.InputLib lib = o as Net.InputLib.InputLib;
             if (lib == null)
             {
                 throw new Exception("创建QReport.Input对象失败，可能是QInputCore.dll没注册引起的。");

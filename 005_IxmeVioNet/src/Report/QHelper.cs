@@ -11,10 +11,8 @@ namespace IxmeVio.Net.Report
         public static IExport CreateExportClass()
         {
             string err="创建QReport.Export对象失败，可能是QReport.dll没注册引起的。";
-            Type tp = Type.GetTypeFromProgID("QReport.Export");
-            if (tp == null)
-                throw new Exception(err);
-            object obj = Activator.CreateInstance(tp);
+            object obj = null;
+            try { obj = Microsoft.VisualBasic.Interaction.CreateObject("QReport.Export"); } catch (Exception) { }
             IExport exp = obj as IExport;
             if (exp == null)
                 throw new Exception(err);
@@ -24,10 +22,8 @@ namespace IxmeVio.Net.Report
         public static IQPie CreatePieChart()
         {
             string err = "创建QReport.Export对象失败，可能是QReport.dll没注册引起的。";
-            Type tp = Type.GetTypeFromProgID("QReport.QPie");
-            if (tp == null)
-                throw new Exception(err);
-            object obj = Activator.CreateInstance(tp);
+            object obj = null;
+            try { obj = Microsoft.VisualBasic.Interaction.CreateObject("QReport.QPie"); } catch (Exception) { }
             IQPie exp = obj as IQPie;
             if (exp == null)
                 throw new Exception(err);

@@ -70,7 +70,8 @@ namespace IxmeVio.Net.Report
 		enumQHtmlJpeg = 2,
 		enumQHtmlBmp = 3,
 		enumQHtmlGif = 4,
-		enumQHtmlCompress = 5
+		enumQHtmlCompress = 5,
+		enumQHtmlEnd = 6//GetHtmlBuffer 超出最后一项
 	};
 
 	[Guid("D9AB3EDC-275D-4B26-8F6C-A8082F68BE1A")]
