@@ -10,6 +10,7 @@ using Xunit;
 namespace BackEnd.Tests.Report
 {
     // The report jobs that show a window (DISPLAY, Xvfb under tests/run.sh).
+    [Collection("WinForms")]
     public class WindowTests
     {
         public class Student
@@ -30,17 +31,21 @@ namespace BackEnd.Tests.Report
         }
 
         /// <summary>
-        /// Runs act while a timer answers the first window that it opens.
+        /// Runs act while a timer answers the window with that title when it shows.
         /// </summary>
-        private static void Answer(Action<Form> answer, Action act)
+        private static void Answer(string title, Action<Form> answer, Action act)
         {
             Timer timer = new Timer();
-            timer.Interval = 500;
+            timer.Interval = 200;
             timer.Tick += (s, e) =>
             {
-                if (Application.OpenForms.Count == 0) return;
-                timer.Stop();
-                answer(Application.OpenForms[Application.OpenForms.Count - 1]);
+                foreach (Form f in Application.OpenForms)
+                    if (f.Text == title && f.Visible)
+                    {
+                        timer.Stop();
+                        answer(f);
+                        return;
+                    }
             };
             timer.Start();
             act();
@@ -48,7 +53,7 @@ namespace BackEnd.Tests.Report
 
         private static void SaveAs(string file, Action act)
         {
-            Answer(dlg =>
+            Answer("Save As", dlg =>
             {
                 foreach (ComboBox cb in Find<ComboBox>(dlg))
                     if (cb.GetType() == typeof(ComboBox) && cb.DropDownStyle == ComboBoxStyle.DropDown) cb.Text = file;
@@ -118,16 +123,14 @@ namespace BackEnd.Tests.Report
         public void ExportToPictureShowsTheDrawnReport()
         {
             Bitmap shot = null;
-            string title = null;
-            Answer(form =>
+            Answer("输出图片", form =>
             {
-                title = form.Text;
                 _ExportPictureBox box = (_ExportPictureBox)form.Controls[0];
                 shot = new Bitmap(box.Width, box.Height);
                 box.DrawToBitmap(shot, new Rectangle(0, 0, box.Width, box.Height));
                 form.Close();
             }, () => new QHelper().ExportToPicture(ReportTests.Sample("student.xml"), ReportTests.SchoolXml()));
-            Assert.Equal("输出图片", title);
+            Assert.NotNull(shot);
             // Seven lines of 20 pixels (title, header, four rows, bottom): text above 140, white below.
             int dark = 0, below = 0;
             for (int y = 0; y < shot.Height; y++)
