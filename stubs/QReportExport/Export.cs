@@ -103,7 +103,7 @@ namespace QReportExport
                         : ext == ".gif" ? enumQOutType4Html.enumQHtmlGif : enumQOutType4Html.enumQHtmlJpeg;
                     byte[] bin = File.ReadAllBytes(pic);
                     AddHtml(kind, bin);
-                    page.AppendFormat("<img src='data:image/{0};base64,{1}'>\n", ext.Substring(1), Convert.ToBase64String(bin));
+                    page.AppendFormat("<img src='data:image/{0};base64,{1}'>\n", kind.ToString().Substring(9).ToLower(), Convert.ToBase64String(bin));
                 }
             }
             page.Append("</body></html>\n");
