@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using IxmeVio.Net.IData;
+using Xunit;
+using InputHelper = IxmeVio.Net.InputLib.QHelper;
+
+namespace BackEnd.Tests.Input
+{
+    // InputLib.QHelper on the data-entry engine stand-in (stubs/QReportInput) with the input
+    // template samples/input-student.xml on the XML DataSet file samples/students.xml.
+    public class InputTests
+    {
+        internal static string Template { get { return Path.Combine(Settings.Root, "samples", "input-student.xml"); } }
+
+        internal static IQConnection Students()
+        {
+            IxmeVio.Net.Dataset.IxmeVio conn = new IxmeVio.Net.Dataset.IxmeVio();
+            conn.ConnStr = Path.Combine(Settings.Root, "samples", "students.xml");
+            conn.Open();
+            return conn;
+        }
+
+        // The first student's value in the connection's data.
+        internal static object FirstStudent(IQConnection conn, string field)
+        {
+            IQRecordset rs = conn.Execute("select * from student");
+            return rs.GetCollect(field);
+        }
+
+        // A field display that hands the helper a fixed value.
+        internal class Display : InputHelper.IFieldDisplay
+        {
+            private object __value;
+            public bool written = false;
+            public Display(object value) { __value = value; }
+            public void DataSave() { }
+            public void DataWriteToMem() { written = true; }
+            public object getValue() { return __value; }
+        }
+
+        private static InputHelper Helper(IQConnection conn, params string[] fieldValues)
+        {
+            InputHelper h = new InputHelper(Template, conn);
+            for (int i = 0; i < fieldValues.Length; i += 2)
+                h.FieldDisplays[fieldValues[i]] = new Display(fieldValues[i + 1]);
+            return h;
+        }
+
+        [Fact]
+        public void ReadFromXmlConnectsByTheTemplateOrTakesTheGivenConnection()
+        {
+            InputHelper h = new InputHelper(Template, null);
+            IQConnection own = h.InputLib.GetDataBase(string.Empty) as IQConnection;
+            Assert.IsType<IxmeVio.Net.Dataset.IxmeVio>(own);
+            Assert.Equal("张三", FirstStudent(own, "name"));
+            Assert.Equal(typeof(DateTime), h.FieldsType("birthday"));
+            Assert.Equal(typeof(int), h.FieldsType("classid"));
+            Assert.Equal(typeof(string), h.FieldsType("name"));
+
+            IQConnection conn = Students();
+            Assert.Same(conn, new InputHelper(Template, conn).InputLib.GetDataBase(string.Empty));
+            Assert.False(new InputHelper().ReadFromXML("<QInput", null));
+        }
+
+        [Fact]
+        public void RecordSelectReadsTheRecordOfTheKey()
+        {
+            InputHelper h = Helper(Students());
+            h.FieldInitSetVal("studentid", "S001");
+            Assert.True(h.RecordSelect(true));
+            Assert.Equal("张三", h.FieldValueGetNew("name"));
+            Assert.Equal(new DateTime(2010, 3, 15), h.FieldValueGetOld("birthday"));
+        }
+
+        [Fact]
+        public void RecordUpdateWritesTheChangedValuesFromTheDisplays()
+        {
+            IQConnection conn = Students();
+            InputHelper h = Helper(conn, "studentid", "S001", "name", "张三丰", "birthday", "2010-03-16");
+            h.FieldInitSetVal("studentid", "S001");
+            h.RecordSelect(true);
+            h.RecordUpdate();
+            Assert.Equal("张三丰", FirstStudent(conn, "name"));
+            Assert.Equal(new DateTime(2010, 3, 16), FirstStudent(conn, "birthday"));
+            Assert.Null(h.InputLib.Recordset);
+        }
+
+        [Fact]
+        public void RecordAppendPutsTheDefaultsAndTheDisplaysValues()
+        {
+            InputHelper h = Helper(Students(), "studentid", "S005", "name", "赵六");
+            h.RecordAppend();
+            Assert.True(((Display)h.FieldDisplays["name"]).written);
+            Assert.Equal("赵六", h.FieldValueGetNew("name"));
+            Assert.Null(h.InputLib.Recordset);
+            h.FieldValuePutDefault();
+            Assert.Equal("男", h.FieldValueGetNew("sex"));
+            Assert.Equal("1", h.FieldValueGetNew("classid"));
+        }
+
+        [Fact]
+        public void RecordDeleteFindsTheRecordOfTheKey()
+        {
+            InputHelper h = Helper(Students());
+            h.FieldInitSetVal("studentid", "S002");
+            h.RecordDelete();
+            Assert.Equal("student", h.GetTableName());
+            Assert.Equal("studentid = 'S002' ", h.GetSelectCondition());
+        }
+
+        [Fact]
+        public void CheckInputValueNamesTooLongTextBadDatesAndEmptyKeys()
+        {
+            InputHelper h = Helper(Students(), "studentid", "", "name", new string('x', 51), "birthday", "2010-13-45");
+            h.RecordSelect("1=2", false);
+            h.GetInputValue();
+            Assert.Equal("studentid---关键字没填入有效值！name---文本超长，长度不应超过50！birthday---日期格式错误，应为yyyy-MM-dd！", h.CheckInputValue());
+            Exception e = Assert.Throws<Exception>(() => h.RecordAppend());
+            Assert.Contains("关键字没填入有效值", e.Message);
+        }
+    }
+}
