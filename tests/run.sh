@@ -28,6 +28,10 @@ export PORTAL_NOUSERS_PORT=${PORTAL_NOUSERS_PORT:-8091}
 rm -rf "$LOGS/portal-nousers"; cp -r portal "$LOGS/portal-nousers"
 sed -i '/<QUsers>/,/<\/QUsers>/d' "$LOGS/portal-nousers/QProtel.config"
 start portal-nousers bash scripts/serve-site.sh "$LOGS/portal-nousers" "$PORTAL_NOUSERS_PORT"
+# The SQL Server stand-in on a fresh school database (samples/school.sql); wait until it listens.
+rm -f "$LOGS/school.db"
+start sqlserver mono stubs/SqlServer/bin/Debug/SqlServer.exe "$SQL_PORT" "$LOGS/school.db" samples/school.sql
+for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$SQL_PORT") 2>/dev/null && break; sleep 0.2; done
 
 sleep 3
 dotnet test BackEnd.slnx --no-build -nologo 2>&1 | tee "$LOGS/test.log"

@@ -108,6 +108,7 @@ namespace IxmeVio.Net.Dataset
                         dr[i] = myDataReader[i];
                     }
                 }
+                dt1.AcceptChanges();
                 myDataReader.Close();
                 myDataReader = myCmd.ExecuteReader(CommandBehavior.KeyInfo | CommandBehavior.SingleRow);
                 DataTable dt = myDataReader.GetSchemaTable();
