@@ -54,20 +54,21 @@ namespace BackEnd.Tests.Report
         }
 
         [Fact]
-        public void ExportToArrayGivesTheHeaderThenOneLineARow()
+        public void ExportToArrayRunsTheParameterisedSqlOnTheConnection()
         {
+            // The SQL Server stand-in that tests/run.sh starts, on samples/school.sql.
+            IxmeVio.Net.Dataset.IxmeVioDB db = new IxmeVio.Net.Dataset.IxmeVioDB();
+            db.OpenSqlDB("127.0.0.1," + Settings.SqlPort, "sa", "sa", "school");
             _ReportParam param = new _ReportParam();
-            param["classid"] = "1";
+            param["classid"] = "2";
             List<string> ary = new List<string>();
-            Assert.True(_ExportToMemory.ExportToArray(SchoolXml(), Sample("student.xml"), param, ary));
+            Assert.True(_ExportToMemory.ExportToArray(db, Sample("student.xml"), param, ary));
             string sep = char.ConvertFromUtf32(5);
-            Assert.Equal(5, ary.Count);
-            Assert.Equal(string.Join(sep, "学号", "姓名", "班级", "成绩"), ary[0]);
-            Assert.Equal(string.Join(sep, "S002", "李四", "1", "88"), ary[2]);
+            Assert.Equal(new[] { string.Join(sep, "学号", "姓名", "班级", "成绩"), string.Join(sep, "S003", "王五", "2", "75.5"), string.Join(sep, "S004", "Mary Smith", "2", "") }, ary);
 
-            DataTable dt = _ExportToMemory.ExportToDataTable(SchoolXml(), Sample("student.xml"), param);
-            Assert.Equal(4, dt.Rows.Count);
-            Assert.Equal("Mary Smith", dt.Rows[3]["姓名"]);
+            DataTable dt = _ExportToMemory.ExportToDataTable(db, Sample("student.xml"), param);
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("Mary Smith", dt.Rows[1]["姓名"]);
         }
 
         [Fact]
