@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Threading;
+using IxmeVio.Net.IData;
+using Xunit;
+
+namespace BackEnd.Tests.Wcf
+{
+    // The client connection (ProgID IxmeVio.Net.Wcf.Data) against the server that WcfServer starts;
+    // in the WinForms collection, so that no other window takes the keys typed into the dialogs.
+    [Collection("WinForms")]
+    public class WcfTests : IClassFixture<WcfServer>
+    {
+        private readonly WcfServer __server;
+
+        public WcfTests(WcfServer server)
+        {
+            __server = server;
+        }
+
+        private static IQConnection Open()
+        {
+            IQConnection conn = (IQConnection)Microsoft.VisualBasic.Interaction.CreateObject("IxmeVio.Net.Wcf.Data");
+            conn.ConnStr = WcfServer.Url;
+            conn.Open();
+            return conn;
+        }
+
+        [Fact]
+        public void ServerOpensTheIniDatabaseAndWritesTheIniBack()
+        {
+            string ini = File.ReadAllText(__server.Ini);
+            Assert.NotEqual(__server.IniBefore, ini);
+            Assert.Contains("Initial Catalog=" + __server.Catalog + ";", ini);
+        }
+
+        [Fact]
+        public void OpenExecuteAndExecuteNonQueryGoThroughTheServer()
+        {
+            IQConnection conn = Open();
+            Assert.True(conn.TableCount >= 2);
+            Assert.Equal("class", conn.GetTableName(0));
+            Assert.Equal("student", conn.GetTableName(1));
+            Assert.False(conn.IsOracle);
+
+            IQRecordset rs = conn.Execute("select classid, classname from class where classid <= 2 order by classid");
+            Assert.Equal(2, rs.RecordCount);
+            rs.MoveNext();
+            Assert.Equal("一年级二班", rs.GetCollect("classname"));
+            conn.ExecuteNonQuery("delete from class where classid = 91");
+            conn.ExecuteNonQuery("insert into class (classid, classname) values (91, '九一班')");
+            Assert.Equal("九一班", conn.ExecuteToOneValue("select classname from class where classid = 91"));
+            Assert.Equal("张三", conn.ToDataSet().Tables["student"].Select("studentid = 'S001'")[0]["name"]);
+        }
+
+        [Fact]
+        public void AddNewAndUpdateReachTheDatabase()
+        {
+            IQConnection conn = Open();
+            conn.ExecuteNonQuery("delete from class where classid = 92");
+            IQRecordset rs = conn.Execute("select * from class where classid = 92");
+            rs.AddNew();
+            rs.SetCollect("classid", 92);
+            rs.SetCollect("classname", "九二班");
+            rs.Update();
+            Assert.Equal("九二班", conn.ExecuteToOneValue("select classname from class where classid = 92"));
+        }
+
+        [Fact]
+        public void BadSqlComesBackAsTheServersError()
+        {
+            IQConnection conn = Open();
+            Exception e = Assert.Throws<Exception>(() => conn.Execute("select * from nowhere"));
+            Assert.StartsWith("WCF服务端出错:", e.Message);
+            Assert.Contains("nowhere", e.Message);
+        }
+
+        [Fact]
+        public void PopupDlgKeepsTheTypedUrlOnlyOnOk()
+        {
+            IQConnection conn = (IQConnection)Microsoft.VisualBasic.Interaction.CreateObject("IxmeVio.Net.Wcf.Data");
+            conn.ConnStr = "http://localhost:1/old.svc";
+            // The dialog opens on 确定: Shift+Tab goes to the URL, Tab back to 确定, Tab Tab to 退出.
+            Answer("http://localhost:1/new.svc", "Tab space");
+            Assert.True(conn.PopupDlg(0));
+            Assert.Equal("http://localhost:1/new.svc", conn.ConnStr);
+            Answer("http://localhost:1/other.svc", "Tab Tab space");
+            Assert.False(conn.PopupDlg(0));
+            Assert.Equal("http://localhost:1/new.svc", conn.ConnStr);
+        }
+
+        private static void Answer(string typed, string keys)
+        {
+            new Thread(() =>
+            {
+                Xdo.Keys("设置WCF数据源", "shift+Tab ctrl+a");
+                Xdo.Run("type " + typed);
+                Xdo.Run("key " + keys);
+            }) { IsBackground = true }.Start();
+        }
+    }
+}
