@@ -16,17 +16,17 @@ public partial class QReport : QReportPage
     protected void Page_Load(object sender, EventArgs e)
     {
         // Each button's HTML calls a client-side script function that the report page must define.
-        SetBtnHtml(enumReportBtn.btnPrint
+        SetBtnHtml(enumReportBtn.enumPrint
             , "<a href='#' onclick='Print()'><img src='images/print.png' alt='打印' border=0></a>    ");
-        SetBtnHtml(enumReportBtn.btnPreview
+        SetBtnHtml(enumReportBtn.enumPrintView
             , "<a href='#' onclick='PrintView()'><img src='images/printview.png' alt='打印预览' border=0></a>    ");
         // The argument to ExportToExcel picks the export kind: false for the formatted export,
         // true for the quick one.
-        SetBtnHtml(enumReportBtn.btnExcel
+        SetBtnHtml(enumReportBtn.enumExcel
             , "<a href='#' onclick='ExportToExcel(false)'><img src='images/excel.png' alt='输出精致Excel' border=0></a>    ");
-        SetBtnHtml(enumReportBtn.btnQExcel
+        SetBtnHtml(enumReportBtn.enumQExcel
             , "<a href='#' onclick='ExportToExcel(true)'><img src='images/qexcel.png' alt='快速输出Excel' border=0></a>    ");
-        SetBtnHtml(enumReportBtn.btnFile
+        SetBtnHtml(enumReportBtn.enumFile
             , "<a href='#' onclick='ExportToFile()'><img src='images/pdf.png' alt='输出文件(JPG/GIF/BMP/PDF)' border=0></a>    ");
 
         BuildReportAll(this);

@@ -7,7 +7,7 @@ namespace BackEnd.Tests.Portal
     // admin (group Managers) and guest.
     public class PortalTests
     {
-        private static SiteClient SignIn(string account, string password)
+        internal static SiteClient SignIn(string account, string password)
         {
             SiteClient site = new SiteClient(Settings.PortalUrl);
             site.Get("QLogin.aspx");

@@ -29,6 +29,12 @@ namespace BackEnd.Tests.Portal
             return Read(__http.GetAsync(path).Result);
         }
 
+        // The response itself, for what is no page (a picture, a download).
+        public HttpResponseMessage GetResponse(string path)
+        {
+            return __http.GetAsync(path).Result;
+        }
+
         public string PostBack(IDictionary<string, string> fields)
         {
             Dictionary<string, string> form = new Dictionary<string, string>();

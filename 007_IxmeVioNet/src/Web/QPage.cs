@@ -10,7 +10,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using IxmeVio.Net.Util;
 using IxmeVio.Net.IData;
 using IxmeVio.Net.Dataset;
 
@@ -21,8 +20,8 @@ namespace IxmeVio.Net.Web
 		protected virtual string __placeHolderBody { get { return "placeHolderBody"; } }
 
 		#region 功能函数
-		protected virtual string XmlKeyName{get{return "xml;qreport;reporttree;qreport;report;reportxml;qinput;" + 
-									"inputtree;qinput;input;inputxml;";}}
+		protected virtual string XmlKeyName{get{return "xml;qreport;reporttree;qreport;report;reportxml;reportx;qinput;" + 
+									"inputtree;qinput;input;inputxml;inputx;";}}
 
 		protected System.Web.UI.Control FindControlByID(System.Web.UI.Control parent,string id)
 		{
@@ -87,7 +86,7 @@ namespace IxmeVio.Net.Web
 				string s1=s.ToLower();
 				if(s1==key) return Request.Form[s];
 			}
-			foreach(string s in Request.Params.Keys)
+			foreach(string s in Request.Params.AllKeys)
 			{
 				string s1=s.ToLower();
 				if(s1==key) return Request.Params[s];

@@ -246,10 +246,10 @@ namespace IxmeVio.Net.Web
             }
             if (!exp.ExportToHtmlFile((string)null)) return;
 
-            int th = exp.GetTotalLine(enumQPartPosition.enumPartDetail);
-            int th0 = exp.GetTotalLine(enumQPartPosition.enumPartReportHeader);
-            int th1 = exp.GetTotalLine(enumQPartPosition.enumPartPageHeader);
-            int th2 = exp.GetTotalLine(enumQPartPosition.enumPartPageFooter);
+            int th = exp.GetTotalLine(enumQPartPosition.enumQPosBody);
+            int th0 = exp.GetTotalLine(enumQPartPosition.enumQPosTitle);
+            int th1 = exp.GetTotalLine(enumQPartPosition.enumQPosTop);
+            int th2 = exp.GetTotalLine(enumQPartPosition.enumQPosBottom);
             string strlines = string.Empty;
             int xno = 0;
             for (int s = 0; s < th; s += this.RowCountInPage)
@@ -288,9 +288,9 @@ namespace IxmeVio.Net.Web
             int ics = 0;
             object objbin = null;
             enumQOutType4Html qhtmltype = __exp.GetHtmlBuffer(i, out objbin);
-            while (qhtmltype != enumQOutType4Html.enumEnd)
+            while (qhtmltype != enumQOutType4Html.enumQHtmlEnd)
             {
-                if (qhtmltype == enumQOutType4Html.enumBmp)
+                if (qhtmltype == enumQOutType4Html.enumQHtmlBmp)
                 {
                     imb = "QImgBmp" + ics.ToString();
                     ics++;
@@ -298,7 +298,7 @@ namespace IxmeVio.Net.Web
                     string ss = string.Format("    <img src='{0}?imgbin={1}'>\n", this.ImgPageUrl, imb);
                     strhtml += ss;
                 }
-                else if (qhtmltype == enumQOutType4Html.enumJpeg)
+                else if (qhtmltype == enumQOutType4Html.enumQHtmlJpeg)
                 {
                     imb = "QImgJpeg" + ics.ToString();
                     ics++;
@@ -306,7 +306,7 @@ namespace IxmeVio.Net.Web
                     string ss = string.Format("    <img src='{0}?imgbin={1}'>\n", this.ImgPageUrl, imb);
                     strhtml += ss;
                 }
-                else if (qhtmltype == enumQOutType4Html.enumGif)
+                else if (qhtmltype == enumQOutType4Html.enumQHtmlGif)
                 {
                     imb = "QImgGif" + ics.ToString();
                     ics++;
@@ -314,7 +314,7 @@ namespace IxmeVio.Net.Web
                     string ss = string.Format("    <img src='{0}?imgbin={1}'>\n", this.ImgPageUrl, imb);
                     strhtml += ss;
                 }
-                else if (qhtmltype == enumQOutType4Html.enumCompress)
+                else if (qhtmltype == enumQOutType4Html.enumQHtmlCompress)
                 {
                     imb = "QImgCompress" + ics.ToString();
                     ics++;
@@ -322,7 +322,7 @@ namespace IxmeVio.Net.Web
                     string ss = string.Format("    <img src='{0}?imgbin={1}'>\n", this.ImgPageUrl, imb);
                     strhtml += ss;
                 }
-                else if (qhtmltype == enumQOutType4Html.enumHtml)
+                else if (qhtmltype == enumQOutType4Html.enumQHtmlText)
                 {
                     strhtml += objbin.ToString();
                     strhtml += "\n";
@@ -332,7 +332,7 @@ namespace IxmeVio.Net.Web
             }
             return (strhtml);
         }
-        protected string ImgPageUrl = "QImg.aspx";
+        protected string ImgPageUrl = "QImage.aspx";
         private string __allpagelinkhtml = string.Empty;
     }
 }

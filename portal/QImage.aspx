@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="QImage.aspx.cs" Inherits="QImage" %>
