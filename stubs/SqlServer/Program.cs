@@ -263,11 +263,10 @@ namespace SqlServer
             {
                 Error(e.Message);
             }
-            if (__error) { }
-            else if (proc == "#10" || proc.ToLower() == "sp_executesql")
-                Run((string)ps[0].Value, ps.GetRange(2, ps.Count - 2), 0xFF);
-            else
+            if (proc != "#10" && proc.ToLower() != "sp_executesql")
                 Error("Procedure " + proc + " is not supported by the stand-in.");
+            else if (!__error)
+                Run((string)ps[0].Value, ps.GetRange(2, ps.Count - 2), 0xFF);
             Done(0xFE, 0, 0, 0);
         }
         #endregion
