@@ -25,7 +25,8 @@ namespace BackEnd.Tests.Wcf
             File.WriteAllText(Ini, IniBefore);
             __server = Process.Start(new ProcessStartInfo("mono", "IxmeVio.Net.Wcf.Host.exe") { WorkingDirectory = dir, UseShellExecute = false });
             // The database dialog opens on its first field: five Tabs reach 确定.
-            Xdo.Keys("数据库参数设置", "Tab Tab Tab Tab Tab space");
+            try { Xdo.Keys("数据库参数设置", "Tab Tab Tab Tab Tab space"); }
+            catch (TimeoutException) { Dispose(); throw; }
             for (int i = 0; ; i++)
             {
                 try { new System.Net.WebClient().DownloadString(Url); break; }
