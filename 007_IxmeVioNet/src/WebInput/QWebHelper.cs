@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using IxmeVio.Net;
 using IxmeVio.Net.IData;
-using IxmeVio.Net.Util;
 using IxmeVio.Net.InputLib;
 
 using System.Web;
@@ -14,7 +13,7 @@ using System.Web.UI.WebControls;
 namespace IxmeVio.Net.WebInput
 {
 	[System.Runtime.InteropServices.ComVisible(false)]
-	public class QWebHelper:QHelper
+	public class QWebHelper:IxmeVio.Net.InputLib.QHelper
 	{
 		public bool  isAppendState=false;
 		public bool  justView=false;
