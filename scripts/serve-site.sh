@@ -7,6 +7,8 @@ set -u
 site=$(cd "$1" && pwd); port=$2; fcgi=${3:-$(($2 + 1000))}
 export MONO_IOMAP=all
 tmp=$(mktemp -d)
+# nginx's workers (user nobody under root) buffer large request bodies in $tmp/body.
+chmod 711 "$tmp"
 cat >"$tmp/nginx.conf" <<CONF
 daemon off;
 pid $tmp/nginx.pid;

@@ -130,6 +130,8 @@ namespace QReportInput
 
         public bool OpenRecordset()
         {
+            // With no connection held (CloseDB ran), it connects again by the template's driver.
+            if (__conn == null) ConnectionDB();
             Recordset = __conn == null ? null : __conn.Execute(ReplaceByParam(__sql));
             return __rs != null;
         }

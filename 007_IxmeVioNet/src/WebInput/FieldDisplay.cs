@@ -109,6 +109,10 @@ namespace IxmeVio.Net.WebInput
 				{
 					display =new DateTimeFieldDisplay();
 				}
+				else if(showType.IndexOf("file")>=0 || showType.IndexOf("upload")>=0)
+				{
+					display =new FileUploadFieldDisplay();
+				}
 				else
 				{
 					display=new HiddenFieldDisplay();
@@ -181,6 +185,8 @@ namespace IxmeVio.Net.WebInput
 			image.Border=0;
 			image.Attributes.Add("title",title);
 			image.Style.Add("cursor","hand");
+			if(nShowType.IndexOf("file")>=0 || nShowType.IndexOf("upload")>=0) image.Attributes.Add("onclick","javascript:selectDoc('"+id+"')");
+			else image.Attributes.Add("onclick","javascript:selectTime('"+id+"')");
 			return image;
 		}
  
@@ -399,6 +405,7 @@ namespace IxmeVio.Net.WebInput
 			tcell=new HtmlTableCell();
 			row.Cells.Add(tcell);
 			IxmeVio.Net.InputLib.EditField editField=InputInfo.FindEditField(FieldName);
+			tcell.Controls.Add(CreateImage(InputInfo.BrowseIcon,"选择文件",editField.ShowType.ToLower(),FieldName));
 		}
 	}
 

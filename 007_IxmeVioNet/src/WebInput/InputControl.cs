@@ -508,12 +508,12 @@ namespace IxmeVio.Net.WebInput
 				return false;
 
 			string s= HttpContext.Current.Request["InputControlState"];
-			// The date picker, upload and editor popups reuse this page. The first form is emptied
+			// The date picker, upload and editor popups reuse this page. The page's form is emptied
 			// and holds only this control, so nothing else renders. Returns false even after
 			// rearranging.
 			if (s=="datetime" || s=="upload" || s=="htmleditor")
 			{
-				foreach(Control c in parent.Page.Controls)
+				foreach(Control c in new Control[]{parent.Page.Form})
 				{
 					if (c is HtmlForm)
 					{

@@ -560,6 +560,7 @@ namespace IxmeVio.Net.WebInput
 				{
 					continue;
 				}
+				fldName=rfield.FieldName;
 				Type ftype=MyControl.GetHelper().FieldsType(fldName);
 				if(ftype.IsArray)
 				{
