@@ -83,10 +83,10 @@ namespace IxmeVio.Net.InputCS
 
                     // Each item and the dictionary are released right after use, so they must not
                     // be touched after these calls.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+                    IxmeVio.Net.InputLib.QHelper.ReleaseObject(item);
 
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(dic);
+                IxmeVio.Net.InputLib.QHelper.ReleaseObject(dic);
             }
 
             return box;

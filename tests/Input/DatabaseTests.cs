@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using IxmeVio.Net.IData;
+using Xunit;
+using InputHelper = IxmeVio.Net.InputLib.QHelper;
+
+namespace BackEnd.Tests.Input
+{
+    // InputLib.QHelper with samples/input-school.xml on the SQL Server stand-in's school database.
+    public class DatabaseTests
+    {
+        // The school database of the SQL Server stand-in (tests/run.sh starts it on SQL_PORT).
+        internal static IQConnection School()
+        {
+            IxmeVio.Net.Dataset.IxmeVioDB db = new IxmeVio.Net.Dataset.IxmeVioDB();
+            db.ConnStr = "DotNetDBType=Sql;Data Source=127.0.0.1," + Settings.SqlPort + ";Initial Catalog=school;User ID=sa;Password=sa;";
+            db.Open();
+            return db;
+        }
+
+        [Fact]
+        public void OnADatabaseAppendUpdateAndDeleteKeepTheChangeAndTheEventSqlTakesItsValues()
+        {
+            IQConnection db = School();
+            string xml = File.ReadAllText(Path.Combine(Settings.Root, "samples", "input-school.xml"))
+                .Replace("</QInput>", "<Event Tm=\"1\">update student set score = 60 where studentid = @studentid and classid = @classid</Event></QInput>");
+            InputHelper h = new InputHelper();
+            h.ReadFromXML(xml, db);
+            h.InputLib.SetParam("classid", "2");
+            h.FieldDisplays["studentid"] = new InputTests.Display("S905");
+            h.FieldDisplays["name"] = new InputTests.Display("赵六");
+            h.RecordAppend();
+            Assert.Equal("赵六", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+            Assert.Equal(2, Convert.ToInt32(db.ExecuteToOneValue("select classid from student where studentid = 'S905'")));
+            Assert.Equal(60.0, db.ExecuteToOneValue("select score from student where studentid = 'S905'"));
+
+            h.FieldDisplays["name"] = new InputTests.Display("赵七");
+            h.FieldInitSetVal("studentid", "S905");
+            h.RecordSelect(true);
+            h.RecordUpdate();
+            Assert.Equal("赵七", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+
+            h.FieldInitSetVal("studentid", "S905");
+            h.RecordDelete();
+            Assert.Null(db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+        }
+    }
+}
