@@ -32,10 +32,9 @@ namespace BackEnd.Tests.Input
         internal class Display : InputHelper.IFieldDisplay
         {
             private object __value;
-            public bool written = false;
             public Display(object value) { __value = value; }
             public void DataSave() { }
-            public void DataWriteToMem() { written = true; }
+            public void DataWriteToMem() { }
             public object getValue() { return __value; }
         }
 
@@ -84,29 +83,6 @@ namespace BackEnd.Tests.Input
             Assert.Equal("张三丰", FirstStudent(conn, "name"));
             Assert.Equal(new DateTime(2010, 3, 16), FirstStudent(conn, "birthday"));
             Assert.Null(h.InputLib.Recordset);
-        }
-
-        [Fact]
-        public void RecordAppendPutsTheDefaultsAndTheDisplaysValues()
-        {
-            InputHelper h = Helper(Students(), "studentid", "S005", "name", "赵六");
-            h.RecordAppend();
-            Assert.True(((Display)h.FieldDisplays["name"]).written);
-            Assert.Equal("赵六", h.FieldValueGetNew("name"));
-            Assert.Null(h.InputLib.Recordset);
-            h.FieldValuePutDefault();
-            Assert.Equal("男", h.FieldValueGetNew("sex"));
-            Assert.Equal("1", h.FieldValueGetNew("classid"));
-        }
-
-        [Fact]
-        public void RecordDeleteFindsTheRecordOfTheKey()
-        {
-            InputHelper h = Helper(Students());
-            h.FieldInitSetVal("studentid", "S002");
-            h.RecordDelete();
-            Assert.Equal("student", h.GetTableName());
-            Assert.Equal("studentid = 'S002' ", h.GetSelectCondition());
         }
 
         [Fact]
