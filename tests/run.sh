@@ -22,7 +22,10 @@ export DISPLAY=${DISPLAY:-:99}
 start xvfb Xvfb "$DISPLAY" -screen 0 1280x1024x24
 
 # --- services (each part adds its own start line here) ---
-start portal bash scripts/serve-site.sh portal "$PORTAL_PORT"
+# The portal from a copy whose templates (xml/ is samples/) name the SQL Server stand-in's SQL_PORT.
+rm -rf "$LOGS/portal"; cp -rL portal "$LOGS/portal"
+sed -i "s/127\.0\.0\.1,14330;/127.0.0.1,$SQL_PORT;/" "$LOGS/portal"/xml/*.xml
+start portal bash scripts/serve-site.sh "$LOGS/portal" "$PORTAL_PORT"
 # The portal once more, its QProtel.config without the QUsers node (sign-in is skipped).
 export PORTAL_NOUSERS_PORT=${PORTAL_NOUSERS_PORT:-8091}
 rm -rf "$LOGS/portal-nousers"; cp -r portal "$LOGS/portal-nousers"

@@ -37,13 +37,27 @@ namespace BackEnd.Tests.Portal
 
         public string PostBack(IDictionary<string, string> fields)
         {
+            return Read(__http.PostAsync(Url, new FormUrlEncodedContent(Form(fields))).Result);
+        }
+
+        // The same as multipart/form-data, with a file in the file input fileField.
+        public string PostBack(IDictionary<string, string> fields, string fileField, string fileName, byte[] content)
+        {
+            MultipartFormDataContent body = new MultipartFormDataContent();
+            foreach (KeyValuePair<string, string> f in Form(fields)) { body.Add(new StringContent(f.Value), f.Key); }
+            body.Add(new ByteArrayContent(content), fileField, fileName);
+            return Read(__http.PostAsync(Url, body).Result);
+        }
+
+        private Dictionary<string, string> Form(IDictionary<string, string> fields)
+        {
             Dictionary<string, string> form = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
             {
                 form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             }
             foreach (KeyValuePair<string, string> f in fields) { form[f.Key] = f.Value; }
-            return Read(__http.PostAsync(Url, new FormUrlEncodedContent(form)).Result);
+            return form;
         }
 
         private string Read(HttpResponseMessage response)
