@@ -44,6 +44,15 @@ namespace BackEnd.Tests.Portal
         }
 
         [Fact]
+        public void TemplateTheServerDoesNotHaveIsNamedInstead()
+        {
+            using (SiteClient site = PortalTests.SignIn("guest", "guest123"))
+            {
+                Assert.Contains("没能在服务器上找到文件:\nnone.xml", site.Get("QReport.aspx?xml=none.xml"));
+            }
+        }
+
+        [Fact]
         public void ExportsDownloadTheTemplateAndTheZippedData()
         {
             using (SiteClient site = PortalTests.SignIn("guest", "guest123"))
