@@ -15,6 +15,7 @@ CREATE TABLE student (
 );
 INSERT INTO class VALUES (1, '一年级一班', '王老师');
 INSERT INTO class VALUES (2, '一年级二班', '李老师');
+INSERT INTO class VALUES (3, '一年级三班', '刘老师');
 INSERT INTO student VALUES ('S001', '张三', '男', '2010-03-15 00:00:00', 1, 92.5);
 INSERT INTO student VALUES ('S002', '李四', '女', '2010-07-02 00:00:00', 1, 88);
 INSERT INTO student VALUES ('S003', '王五', '男', '2009-11-20 00:00:00', 2, 75.5);

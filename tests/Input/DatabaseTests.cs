@@ -26,12 +26,12 @@ namespace BackEnd.Tests.Input
                 .Replace("</QInput>", "<Event Tm=\"1\">update student set score = 60 where studentid = @studentid and classid = @classid</Event></QInput>");
             InputHelper h = new InputHelper();
             h.ReadFromXML(xml, db);
-            h.InputLib.SetParam("classid", "2");
+            h.InputLib.SetParam("classid", "3");
             h.FieldDisplays["studentid"] = new InputTests.Display("S905");
             h.FieldDisplays["name"] = new InputTests.Display("赵六");
             h.RecordAppend();
             Assert.Equal("赵六", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
-            Assert.Equal(2, Convert.ToInt32(db.ExecuteToOneValue("select classid from student where studentid = 'S905'")));
+            Assert.Equal(3, Convert.ToInt32(db.ExecuteToOneValue("select classid from student where studentid = 'S905'")));
             Assert.Equal(60.0, db.ExecuteToOneValue("select score from student where studentid = 'S905'"));
 
             h.FieldDisplays["name"] = new InputTests.Display("赵七");

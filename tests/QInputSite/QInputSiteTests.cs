@@ -36,7 +36,7 @@ namespace BackEnd.Tests.QInputSite
         {
             site.Get("WebForm1.aspx");
             Click(site, "$AddBtn");
-            Click(site, "$OK", null, new Dictionary<string, string> { { "studentid", id }, { "name", name }, { "sex", "男" }, { "classid", "2" } });
+            Click(site, "$OK", null, new Dictionary<string, string> { { "studentid", id }, { "name", name }, { "sex", "男" }, { "classid", "3" } });
             Assert.Contains("添加记录成功", site.Html);
             Click(site, "$Return");
         }
@@ -84,7 +84,7 @@ namespace BackEnd.Tests.QInputSite
             using (SiteClient site = new SiteClient(Settings.QInputUrl))
             {
                 Add(site, "Q101", "钱七");
-                Assert.Contains("<td>Q101</td><td>钱七</td><td>男</td><td title=\"2\">一年级二班</td>", site.Html);
+                Assert.Contains("<td>Q101</td><td>钱七</td><td>男</td><td title=\"3\">一年级三班</td>", site.Html);
                 Assert.Equal("钱七", School().ExecuteToOneValue("select name from student where studentid = 'Q101'"));
             }
         }
@@ -111,7 +111,7 @@ namespace BackEnd.Tests.QInputSite
                 Add(site, "Q103", "周十");
                 Click(site, "$View", "Q103");
                 Assert.Contains("ROWSPAN=\"1\">周十</td>", site.Html);
-                Assert.Contains("ROWSPAN=\"1\">一年级二班</td>", site.Html);
+                Assert.Contains("ROWSPAN=\"1\">一年级三班</td>", site.Html);
                 Assert.DoesNotContain("<input name=\"name\"", site.Html);
                 Click(site, "$Return");
                 Assert.Contains("<td>Q103</td>", site.Html);
