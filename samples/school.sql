@@ -46,3 +46,5 @@ INSERT INTO lesson VALUES (17, '第17课', '2026-09-17 00:00:00', NULL);
 INSERT INTO lesson VALUES (18, '第18课', '2026-09-18 00:00:00', NULL);
 INSERT INTO lesson VALUES (19, '第19课', '2026-09-19 00:00:00', NULL);
 INSERT INTO lesson VALUES (20, '第20课', '2026-09-20 00:00:00', NULL);
+ALTER TABLE lesson ADD description NVARCHAR(20);
+UPDATE lesson SET description = 'd' || lessonid;

@@ -380,7 +380,7 @@ namespace SqlServer
                 __w.Write(0);   // user type
                 nullable[i] = !false.Equals(col["AllowDBNull"]);
                 __w.Write((ushort)(0x08 | (nullable[i] ? 0x01 : 0) | (true.Equals(col["IsAutoIncrement"]) ? 0x10 : 0)));
-                types[i] = TypeInfo(t);
+                types[i] = TypeInfo(t, col["ColumnSize"]);
                 BVarChar(__w, r.GetName(i));
             }
             if (__browse)
@@ -408,8 +408,8 @@ namespace SqlServer
             return rows.Count;
         }
 
-        /// <summary>Writes the TYPE_INFO that carries values of type t; returns the TDS type.</summary>
-        byte TypeInfo(Type t)
+        /// <summary>Writes the TYPE_INFO that carries values of type t (an nvarchar of size, up to 4000); returns the TDS type.</summary>
+        byte TypeInfo(Type t, object size)
         {
             byte type = 0xE7, len = 0;
             switch (Type.GetTypeCode(t))
@@ -425,7 +425,7 @@ namespace SqlServer
             }
             __w.Write(type);
             if (len > 0) __w.Write(len);
-            else __w.Write((ushort)8000);
+            else __w.Write((ushort)(type == 0xE7 && size is int && (int)size > 0 && (int)size < 4000 ? (int)size * 2 : 8000));
             if (type == 0xE7) __w.Write(__collation);
             return type;
         }

@@ -39,6 +39,10 @@ namespace BackEnd.Tests.Input
             h.RecordSelect(true);
             h.RecordUpdate();
             Assert.Equal("赵七", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+            // name is nvarchar(50): 51 characters are refused and not saved.
+            h.FieldDisplays["name"] = new InputTests.Display(new string('长', 51));
+            Assert.Contains("name---文本超长", Assert.Throws<Exception>(() => h.RecordUpdate()).Message);
+            Assert.Equal("赵七", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
 
             h.FieldInitSetVal("studentid", "S905");
             h.RecordDelete();

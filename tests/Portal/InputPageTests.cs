@@ -57,10 +57,10 @@ namespace BackEnd.Tests.Portal
             return db.ExecuteToOneValue(sql);
         }
 
-        private static string Form(SiteClient site, int lessonid, string title, string date)
+        private static string Form(SiteClient site, int lessonid, string title, string date, string material = "")
         {
             return site.PostBack(new Dictionary<string, string> {
-                { "lessonid", lessonid.ToString() }, { "title", title }, { "lessondate", date }, { "material", "" },
+                { "lessonid", lessonid.ToString() }, { "title", title }, { "lessondate", date }, { "material", material },
                 { Button(site.Html, "OK") + ".x", "1" }, { Button(site.Html, "OK") + ".y", "1" } });
         }
 
@@ -96,7 +96,10 @@ namespace BackEnd.Tests.Portal
             Db("delete from lesson where lessonid = 101");
             using (SiteClient site = OpenLessons())
             {
-                Click(site, Button(site.Html, "AddBtn"));
+                // title is nvarchar(50): the page checks 50 characters, the save refuses 51.
+                Assert.Contains("id=\"title\" type=\"text\" value=\"\" onchange=\"javascript:checkStr(this.value,50)\"", Click(site, Button(site.Html, "AddBtn")));
+                Assert.Contains("title---文本超长", Form(site, 101, new string('课', 51), "2026-10-01"));
+                Assert.Null(Db("select title from lesson where lessonid = 101"));
                 Assert.Contains("添加记录成功", Form(site, 101, "新课", "2026-10-01"));
                 string html = Click(site, Button(site.Html, "Return"));
                 // The new row comes last; sorted by 编号 twice (descending) it is first.
@@ -167,6 +170,25 @@ namespace BackEnd.Tests.Portal
                 Assert.NotEmpty(page2);
                 Assert.True(page2.Max() < ids.Min());
             }
+            using (SiteClient site = OpenLessons())
+            {
+                // description (d1..d20) sorts down on the second click too, though its name contains "desc".
+                PostBackEvent(site, LinkTarget(site.Html, "说明"), "");
+                string html = PostBackEvent(site, LinkTarget(site.Html, "说明"), "");
+                Assert.Contains(">说明(↑)</a>", html);
+                List<int> ids = ListedIds(html);
+                Assert.Equal(ids.OrderByDescending(i => "d" + i, StringComparer.Ordinal), ids);
+            }
+            // A dictionary column keeps its texts, sorted either way.
+            using (SiteClient site = PortalTests.SignIn("admin", "admin123"))
+            {
+                string html = site.Get("QInput.aspx?id=students1");
+                html = PostBackEvent(site, LinkTarget(html, "班级"), "");
+                Assert.Contains("<td title=\"1\">一年级一班</td>", html);
+                html = PostBackEvent(site, LinkTarget(html, "班级"), "");
+                Assert.Contains(">班级(↑)</a>", html);
+                Assert.Contains("<td title=\"1\">一年级一班</td>", html);
+            }
         }
 
         [Fact]
@@ -211,6 +233,19 @@ namespace BackEnd.Tests.Portal
                 Match link = Regex.Match(html, "window.opener.addLinkToParent\\(window.opener.document.getElementById\\(window.name\\),\"(uploadFiles/[0-9-]+/\\d+/notes.txt)\",\"notes.txt\"\\);}window.close\\(\\);");
                 Assert.True(link.Success, html);
                 Assert.Equal("lesson notes", site.GetResponse(link.Groups[1].Value).Content.ReadAsStringAsync().Result);
+
+                // The field's link (the popup's addLinkToParent) saves with the record.
+                string a = "<a target='_blank' href='" + link.Groups[1].Value + "' title='notes.txt'>notes.txt</a>";
+                Db("delete from lesson where lessonid = 102");
+                site.Get("QInput.aspx?id=lessons");
+                Click(site, Button(site.Html, "AddBtn"));
+                Assert.Contains("添加记录成功", Form(site, 102, "资料课", "2026-10-02", a));
+                html = Click(site, Button(site.Html, "Return"));
+                html = PostBackEvent(site, LinkTarget(html, "编号"), "");
+                html = PostBackEvent(site, LinkTarget(html, "编号"), "");
+                Assert.Contains("<td>102</td><td>资料课</td>", html);
+                Assert.Contains("<td>" + a + "</td>", html);
+                Assert.Equal(a, Db("select material from lesson where lessonid = 102"));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Text.RegularExpressions;
 using BackEnd.Tests.Portal;
 using IxmeVio.Net.Dataset;
@@ -31,11 +32,19 @@ namespace BackEnd.Tests.QInputSite
             return site.PostBack(fields);
         }
 
+        // Every stylesheet, script and picture the page names loads.
+        private static void AssertResourcesLoad(SiteClient site)
+        {
+            foreach (Match m in Regex.Matches(site.Html, "<(?:link|script|img|input)[^>]*? (?:href|src)=['\"]([^'\"]+)", RegexOptions.IgnoreCase))
+                Assert.True(site.GetResponse(WebUtility.HtmlDecode(m.Groups[1].Value)).IsSuccessStatusCode, m.Value);
+        }
+
         // Adds a student of class 2 on WebForm1's add form, then goes back to the list.
         private static void Add(SiteClient site, string id, string name)
         {
             site.Get("WebForm1.aspx");
             Click(site, "$AddBtn");
+            AssertResourcesLoad(site);
             Click(site, "$OK", null, new Dictionary<string, string> { { "studentid", id }, { "name", name }, { "sex", "男" }, { "classid", "3" } });
             Assert.Contains("添加记录成功", site.Html);
             Click(site, "$Return");
@@ -50,6 +59,7 @@ namespace BackEnd.Tests.QInputSite
                 Assert.Contains("<td><span>学生</span></td><td><span>student.xml</span></td><td><input type=\"image\" name=\"student.xml\" id=\"student.xml\" src=\"images/edit.gif\" /></td>", html);
                 Assert.Contains("<td><span>班级</span></td><td><span>class.xml</span></td><td><input type=\"image\" name=\"class.xml\" id=\"class.xml\" src=\"images/edit.gif\" /></td>", html);
                 Assert.Equal(3, Regex.Matches(html, "<tr").Count);
+                AssertResourcesLoad(site);
             }
         }
 
@@ -75,6 +85,7 @@ namespace BackEnd.Tests.QInputSite
                 Assert.Contains(">张三<", html);
                 Assert.Contains(">Mary Smith<", html);
                 Assert.DoesNotContain(">王老师<", html);
+                AssertResourcesLoad(site);
             }
         }
 
@@ -97,6 +108,7 @@ namespace BackEnd.Tests.QInputSite
                 Add(site, "Q102", "孙八");
                 Click(site, "$Modify", "Q102");
                 Assert.Contains("<input name=\"name\" id=\"name\" type=\"text\" value=\"孙八\"", site.Html);
+                AssertResourcesLoad(site);
                 Click(site, "$OK", null, new Dictionary<string, string> { { "studentid", "Q102" }, { "name", "孙九" }, { "sex", "女" }, { "classid", "1" } });
                 Assert.Contains("<td>Q102</td><td>孙九</td><td>女</td><td title=\"1\">一年级一班</td>", site.Html);
                 Assert.Equal("孙九", School().ExecuteToOneValue("select name from student where studentid = 'Q102'"));
@@ -113,6 +125,7 @@ namespace BackEnd.Tests.QInputSite
                 Assert.Contains("ROWSPAN=\"1\">周十</td>", site.Html);
                 Assert.Contains("ROWSPAN=\"1\">一年级三班</td>", site.Html);
                 Assert.DoesNotContain("<input name=\"name\"", site.Html);
+                AssertResourcesLoad(site);
                 Click(site, "$Return");
                 Assert.Contains("<td>Q103</td>", site.Html);
             }

@@ -52,6 +52,9 @@ namespace BackEnd.Tests.SqlServer
             Assert.False(rs.Fields["studentname"].IsKeyColum);
             Assert.Equal("name", rs.Fields["studentname"].BaseColumnName);
             Assert.Equal("student", rs.Fields["studentname"].BaseTableName);
+            // Text fields are as long as declared (nvarchar(10), nvarchar(50)).
+            Assert.Equal(10, rs.Fields["studentid"].Length);
+            Assert.Equal(50, rs.Fields["studentname"].Length);
             Assert.Equal("孙七", rs.GetCollect("studentname"));
             Assert.Equal(new DateTime(2010, 5, 6), rs.GetCollect("birthday"));
             Assert.Equal(66.5, rs.GetCollect("score"));

@@ -83,6 +83,7 @@ namespace IxmeVio.Net.Dataset
                 myDataReader = myCmd.ExecuteReader();
                 DataTable dt1 = myDataSet.Tables.Add("MyTable");
                 int v = myDataReader.FieldCount;
+                DataTable schema = myDataReader.GetSchemaTable();
                 List<string> lColumnName = new List<string>();
                 Hashtable htColumnName = new Hashtable();
                 for (int i = 0; i < v; i++)
@@ -90,6 +91,8 @@ namespace IxmeVio.Net.Dataset
                     string fn = myDataReader.GetName(i);
                     System.Type dc = myDataReader.GetFieldType(i);
                     System.Data.DataColumn dcn = new DataColumn(fn, dc);
+                    object size = schema.Rows[i]["ColumnSize"];
+                    if (dc == typeof(string) && size is int && (int)size > 0) dcn.MaxLength = (int)size;
                     try
                     {
                         htColumnName[fn] = dt1.Columns.Count;

@@ -470,11 +470,11 @@ namespace IxmeVio.Net.WebInput
 					// a repeated click toggles the direction. "Name" is stored as "Name", a second
 					// "Name" is stored as "Name desc", and a third "Name" is stored as "Name"
 					// because it no longer matches. Multi-column values, and values already
-					// containing "desc" in any case, are stored as given.
+					// containing " desc" in any case, are stored as given.
 					if (temp==value
 						&& value.Trim().Length>0 
 						&& temp.IndexOf(",")<0 
-						&& temp.ToLower().IndexOf("desc")<0)
+						&& temp.ToLower().IndexOf(" desc")<0)
 						HttpContext.Current.Session["SortExpression"+UniqueControlID]=value+" desc";
 					else
 						HttpContext.Current.Session["SortExpression"+UniqueControlID]=value;

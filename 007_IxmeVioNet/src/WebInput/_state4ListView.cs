@@ -538,9 +538,8 @@ namespace IxmeVio.Net.WebInput
 					continue;
 				}
 
-				// The header text is used as the field name, so once SetSortHeader adds an arrow
-				// the lookups below find nothing for that column.
-				string fldName=(dataGrid.Columns[i]  as BoundColumn).HeaderText;
+				// The header text, without the arrow SetSortHeader adds, names the show field.
+				string fldName=(dataGrid.Columns[i]  as BoundColumn).HeaderText.Replace("(↑)","").Replace("(↓)","");
 				ShowField shField=FindShowField(fldName);
 				int align=0;
 				if(shField!=null)align=shField.Align;
@@ -591,8 +590,9 @@ namespace IxmeVio.Net.WebInput
 
 				// Values trim only when they exceed the width by two or more characters; with
 				// width 10, an 11-character value shows whole and a 12-character one shows 10
-				// characters plus "...".
-				if(rdx.Length > MyControl.MaxFieldWidth + 1)
+				// characters plus "...". An uploaded file's link, its text cut so by the upload
+				// popup, shows whole.
+				if(rdx.Length > MyControl.MaxFieldWidth + 1 && !rdx.StartsWith("<a "))
 				{
 					cell.Text = rdx.Substring(0,MyControl.MaxFieldWidth)+"...";
 					cell.ToolTip = rdx;
