@@ -20,6 +20,7 @@ dotnet build BackEnd.slnx -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 # A display for the WinForms tests.
 export DISPLAY=${DISPLAY:-:99}
 start xvfb Xvfb "$DISPLAY" -screen 0 1280x1024x24
+for i in $(seq 50); do [ -S "/tmp/.X11-unix/X${DISPLAY#:}" ] && break; sleep 0.2; done
 
 # --- services (each part adds its own start line here) ---
 # The portal from a copy whose templates (xml/ is samples/) name the SQL Server stand-in's SQL_PORT.
