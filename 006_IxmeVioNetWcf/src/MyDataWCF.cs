@@ -6,6 +6,7 @@ using System.Data;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using System.Threading;
 using IxmeVio.Net.Dataset;
 
 namespace IxmeVio.Net.Wcf
@@ -66,10 +67,18 @@ namespace IxmeVio.Net.Wcf
         {
         }
 
+        //客户端调用时不带线程的同步上下文(显示过窗口的线程有WinForms的上下文,Mono的WCF客户端在其中等不到回答),用完放回
+        private class NoSyncContext : IDisposable
+        {
+            SynchronizationContext __context = SynchronizationContext.Current;
+            public NoSyncContext() { SynchronizationContext.SetSynchronizationContext(null); }
+            public void Dispose() { SynchronizationContext.SetSynchronizationContext(__context); }
+        }
+
         public List<string> GetTableNames(out string strError)
         {
             if (Global.IsWorkAsClient)
-                return base.Channel.GetTableNames(out strError);
+                using (new NoSyncContext()) return base.Channel.GetTableNames(out strError);
             strError = string.Empty;
             List<string> names = new List<string>();
             if (Global.Database == null)
@@ -98,7 +107,7 @@ namespace IxmeVio.Net.Wcf
         public DataSet Execute(string sql,out string strError)
         {
             if (Global.IsWorkAsClient)
-                return base.Channel.Execute(sql,out strError);
+                using (new NoSyncContext()) return base.Channel.Execute(sql,out strError);
             strError = string.Empty;
             if (Global.Database == null)
                 return null;
@@ -122,7 +131,7 @@ namespace IxmeVio.Net.Wcf
         {
             if (Global.IsWorkAsClient)
             {
-                base.Channel.ExecuteNonQuery(sql,out strError);
+                using (new NoSyncContext()) base.Channel.ExecuteNonQuery(sql,out strError);
                 return;
             }
             strError = string.Empty;
@@ -146,7 +155,7 @@ namespace IxmeVio.Net.Wcf
         {
             if (Global.IsWorkAsClient)
             {
-                return base.Channel.IsOracle();
+                using (new NoSyncContext()) return base.Channel.IsOracle();
             }
             else
             {
@@ -160,7 +169,7 @@ namespace IxmeVio.Net.Wcf
         {
             if (Global.IsWorkAsClient)
             {
-                base.Channel.DataTableUpdate(table, sql, out strError);
+                using (new NoSyncContext()) base.Channel.DataTableUpdate(table, sql, out strError);
                 return;
             }
             strError = string.Empty;

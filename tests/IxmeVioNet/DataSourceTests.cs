@@ -113,7 +113,7 @@ namespace BackEnd.Tests.IxmeVioNet
         [Fact]
         public void DelimitedTextFileAndInlineTextAreRead()
         {
-            string file = TempFile(".txt").ToLower();
+            string file = TempFile("Names.TXT");
             File.WriteAllText(file, "name;age\r\nLi;30\r\n\r\nWang;41\r\n");
             try
             {
@@ -130,11 +130,11 @@ namespace BackEnd.Tests.IxmeVioNet
             finally { File.Delete(file); }
 
             IQConnection inline = new IxmeVio.Net.Text.IxmeVio();
-            inline.ConnStr = "File=a\tb\n1\t2\n3\t4;Split=\\t";
+            inline.ConnStr = "FILE=a\tName\n1\tAnn\n3\tBo;Split=\\t";
             IQRecordset r2 = inline.Execute("");
             Assert.Equal(2, r2.RecordCount);
             r2.MoveNext();
-            Assert.Equal("4", r2.GetCollect("b"));
+            Assert.Equal("Bo", r2.GetCollect("Name"));
         }
 
         [Fact]
@@ -144,6 +144,10 @@ namespace BackEnd.Tests.IxmeVioNet
             db.ConnStr = "DotNetDBType=Oracle;Data Source=orcl;User ID=scott;Password=tiger;";
             Assert.Equal("DotNetDBType=Oracle;Data Source=orcl;Initial Catalog=school.mdb;User ID=scott;Password=tiger;", db.ConnStr);
             Assert.True(db.IsOracle);
+            // No Oracle client here: the operator in use answers.
+            IxmeVio.Net.Dataset.IxmeVioDB ora = new IxmeVio.Net.Dataset.IxmeVioDB();
+            ora.OpenOracleDB("orcl", "scott", "tiger");
+            Assert.True(ora.IsOracle);
 
             db.ConnStr = "DotNetDBType=Paradox;Data Source=x;";
             Exception ex = Assert.Throws<Exception>(() => db.Open());

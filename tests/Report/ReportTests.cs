@@ -104,6 +104,10 @@ namespace BackEnd.Tests.Report
             Assert.Null(_ExportToMemory.ExportToDataTable(SchoolXml(), missing, null));
             Assert.False(_ExportToList.ExportToListView(SchoolXml(), missing, null, new ListView()));
             Assert.False(new _ExportPictureBox().AddReport(SchoolXml(), missing, null));
+            string html = TempFile(".htm"), text = TempFile(".txt");
+            new QHelper().ExportToHtml(missing, html);
+            new QHelper().ExportToText(missing, text);
+            Assert.False(File.Exists(html) || File.Exists(text));
         }
     }
 }

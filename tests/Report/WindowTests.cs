@@ -92,6 +92,11 @@ namespace BackEnd.Tests.Report
             ListView fromSet = new ListView();
             Assert.True(_ExportToList.ExportToListView(set, xml, fromSet));
             AssertStudents(fromSet);
+            // A view with its own columns, in another order and one more: each value under its header.
+            ListView own = new ListView();
+            foreach (string c in new[] { "备注", "成绩", "学号", "姓名" }) own.Columns.Add(c);
+            Assert.True(_ExportToList.ExportToListView(set, xml, own));
+            Assert.Equal(new[] { "", "92.5", "S001", "张三" }, new[] { own.Items[0].Text, own.Items[0].SubItems[1].Text, own.Items[0].SubItems[2].Text, own.Items[0].SubItems[3].Text });
 
             ListView fromText = new ListView();
             Assert.True(_ExportToList.ExportToListView(ReportTests.Sample("student.txt"), xml, fromText));

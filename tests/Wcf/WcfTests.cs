@@ -76,17 +76,39 @@ namespace BackEnd.Tests.Wcf
         }
 
         [Fact]
-        public void PopupDlgKeepsTheTypedUrlOnlyOnOk()
+        public void PopupDlgKeepsTheTypedUrlOnlyOnOkAndItsThreadIsAnswered()
+        {
+            // On a thread of its own, as in a program (the test runner's thread is no program's).
+            Exception error = null;
+            Thread thread = new Thread(() => { try { PopupDlgThenCalls(); } catch (Exception e) { error = e; } }) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "no answer");
+            if (error != null) throw error;
+        }
+
+        private static void PopupDlgThenCalls()
         {
             IQConnection conn = (IQConnection)Microsoft.VisualBasic.Interaction.CreateObject("IxmeVio.Net.Wcf.Data");
             conn.ConnStr = "http://localhost:1/old.svc";
             // The dialog opens on 确定: Shift+Tab goes to the URL, Tab back to 确定, Tab Tab to 退出.
-            Answer("http://localhost:1/new.svc", "Tab space");
+            Answer(WcfServer.Url, "Tab space");
             Assert.True(conn.PopupDlg(0));
-            Assert.Equal("http://localhost:1/new.svc", conn.ConnStr);
+            Assert.Equal(WcfServer.Url, conn.ConnStr);
             Answer("http://localhost:1/other.svc", "Tab Tab space");
             Assert.False(conn.PopupDlg(0));
-            Assert.Equal("http://localhost:1/new.svc", conn.ConnStr);
+            Assert.Equal(WcfServer.Url, conn.ConnStr);
+
+            // The thread that showed the dialogs calls the server.
+            conn.Open();
+            Assert.Equal("class", conn.GetTableName(0));
+            Assert.False(conn.IsOracle);
+            conn.ExecuteNonQuery("delete from class where classid = 93");
+            IQRecordset rs = conn.Execute("select * from class where classid = 93");
+            rs.AddNew();
+            rs.SetCollect("classid", 93);
+            rs.SetCollect("classname", "九三班");
+            rs.Update();
+            Assert.Equal("九三班", conn.ExecuteToOneValue("select classname from class where classid = 93"));
         }
 
         private static void Answer(string typed, string keys)

@@ -20,8 +20,7 @@ namespace IxmeVio.Net.CSCore
         public void ExportToHtml(string xml, string file)
         {
             IExport oReport = Report.QHelper.CreateExportClass();
-            // The result of reading the template is ignored, so a bad template is still exported.
-            oReport.ReadTemplateXML(xml);
+            if (oReport.ReadTemplateXML(xml) == false) return;
             oReport.ExportToHtmlFile(file);
         }
 
@@ -36,7 +35,7 @@ namespace IxmeVio.Net.CSCore
         public void ExportToText(string xml, string file)
         {
             IExport oReport = Report.QHelper.CreateExportClass();
-            oReport.ReadTemplateXML(xml);
+            if (oReport.ReadTemplateXML(xml) == false) return;
             oReport.ExportToPrintBuffer();
             IExportPrint print = oReport as IExportPrint;
             // The print buffer filled above is written out with columns separated by tabs.

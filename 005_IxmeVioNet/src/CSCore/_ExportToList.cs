@@ -221,12 +221,16 @@ public class _ExportToList
             List<int> colSet = new List<int>();
             int dtcolCount = dt.Columns.Count;
             int viewcolCount = view.Columns.Count;
+            // The data column under each view column, matched by name; -1 where none matches.
+            int[] viewCols = new int[viewcolCount];
+            for (int i = 0; i < viewcolCount; i++) viewCols[i] = -1;
             for (int i = 0; i < dtcolCount; i++)
             {
                 DataColumn col = dt.Columns[i];
                 int fund = FindListColum(view, col.ColumnName);
                 if (fund >= 0)
                     colSet.Add(i);
+                if (fund >= 0) viewCols[fund] = i;
             }
             // With no matching column at all, no items are added.
             if (colSet.Count == 0) return false;
@@ -237,20 +241,19 @@ public class _ExportToList
             foreach (DataRow row in dt.Rows)
             {
                 string strvalue = string.Empty;
-                // The first matched data column supplies the item text, whatever the view column
-                // at position 0 is.
-                if(row[colSet[0]] != null)
-                    strvalue = row[colSet[0]].ToString();
+                // The item text is the data column named by view column 0.
+                if(viewCols[0] >= 0 && row[viewCols[0]] != null)
+                    strvalue = row[viewCols[0]].ToString();
                 ListViewItem item = new ListViewItem(strvalue);
                 items.Add(item);
                 for (int i = 1; i < viewcolCount; i++)
                 {
                     strvalue = string.Empty;
-                    // Subitem i takes the i-th matched data column by position, not by name; view
-                    // columns beyond the matched count get empty text.
-                    if (i < colSet.Count)
+                    // Subitem i takes the data column named by view column i; a view column that
+                    // names none gets empty text.
+                    if (viewCols[i] >= 0)
                     {
-                        int colIndex = colSet[i];
+                        int colIndex = viewCols[i];
                         if (colIndex < dtcolCount)
                         {
                             if (row[colIndex] != null)

@@ -46,8 +46,8 @@ namespace IxmeVio.Net.Dataset
         /// </summary>
         public IxmeVioDB(System.Data.Common.DbConnection conn)
         {
-            // A IxmeVioDB built this way leaves the connection settings empty, so IsOracle reports
-            // false even for an OracleConnection.
+            // A IxmeVioDB built this way leaves the connection settings empty; IsOracle answers
+            // from the operator.
             if (conn == null) throw new Exception("不可传递空的数据源.");
 
             if (conn is SqlConnection)
@@ -238,7 +238,8 @@ namespace IxmeVio.Net.Dataset
         {
             get
             {
-                // This reads the stored connection settings, not the operator actually in use.
+                // The operator in use answers; with none, the stored connection settings.
+                if (__oper != null) return __oper.CnnType == "Oracle";
                 if (String.IsNullOrEmpty(__conn.__type)) return false;
                 return __conn.__type.ToLower() == "oracle";
             }

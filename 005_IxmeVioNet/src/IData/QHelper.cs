@@ -36,6 +36,8 @@ namespace IxmeVio.Net.IData
             for (int i = 0; i < c; i++)
             {
                 string name = conn.GetTableName(i);
+                // DataOperateOleDb lists a view as "name(View)".
+                if (name.EndsWith("(View)")) name = name.Substring(0, name.Length - 6);
                 IQRecordset rs = conn.Execute("select * from " + name);
                 if (rs == null) continue;
                 DataTable dt = RecordsetToDataTable(rs);

@@ -62,10 +62,8 @@ namespace IxmeVio.Net.Text {
                 string[] sA = s.Split(new char[] { ';' }, 2);
 
                 if (sA.Length >= 1 && !string.IsNullOrEmpty(sA[0])) {
-                    // Lower-cases the whole part, path included, because the "file=" prefix is
-                    // matched case-sensitively below.
-                    m_file = sA[0].ToLower();
-                    m_file = m_file.Replace("file=", "");
+                    m_file = sA[0];
+                    if (m_file.StartsWith("file=", StringComparison.OrdinalIgnoreCase)) m_file = m_file.Substring(5);
                 }
                 if (sA.Length >= 2 && !string.IsNullOrEmpty(sA[1])) {
                     s = sA[1].ToLower();
