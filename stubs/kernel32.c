@@ -1,5 +1,6 @@
 /* Stand-in for kernel32's GetPrivateProfileString and WritePrivateProfileString (Windows ini
- * files), which MyDataWCF calls through [DllImport("kernel32")] for wcf4qreport.ini.
+ * files), which MyDataWCF (wcf4qreport.ini) and DatasListView (qinputlistview.ini) call through
+ * [DllImport("kernel32")].
  * Built as libkernel32.so (gcc) beside the program so that Mono loads it for "kernel32".
  * Files hold "[section]" lines and "key=value" lines; sections and keys match ignoring case,
  * a backslash in a path is taken as '/'. Strings are Mono's Ansi marshalling (UTF-8). */

@@ -175,7 +175,8 @@ namespace QReportInput
 
     /// <summary>
     /// The connection's recordset as the engine hands it out: every call goes to it, and the
-    /// values written since the last AddNew are kept for the event SQL.
+    /// values written since the last AddNew, with the record's others once closed, are kept for
+    /// the event SQL.
     /// </summary>
     public class Recordset : IQRecordset
     {
@@ -231,7 +232,12 @@ namespace QReportInput
             __rs.AddNew();
         }
 
-        public void Close() { __rs.Close(); }
+        public void Close()
+        {
+            for (int i = 0; i < __rs.Fields.Count; i++)
+                if (!__written.ContainsKey(__rs.Fields[i].Name)) __written[__rs.Fields[i].Name] = Value(__rs.Fields[i].Name);
+            __rs.Close();
+        }
         public void CheckKeyColums() { __rs.CheckKeyColums(); }
         public void CancelUpdate() { __rs.CancelUpdate(); }
         public DataTable ToDataTable() { return __rs.ToDataTable(); }

@@ -18,12 +18,32 @@ namespace BackEnd.Tests.Input
             return db;
         }
 
+        // samples/input-school.xml on SQL_PORT for class 3's students whose studentid starts with prefix.
+        internal static string Template(string prefix)
+        {
+            return File.ReadAllText(Path.Combine(Settings.Root, "samples", "input-school.xml")).Replace(",14330;", "," + Settings.SqlPort + ";")
+                .Replace("classid = {classid}", "classid = 3 and studentid like '" + prefix + "%'").Replace("{classid}", "3");
+        }
+
+        internal static void Seed(IQConnection db, params string[] ids)
+        {
+            foreach (string id in ids)
+                db.ExecuteNonQuery("insert into student values ('" + id + "', '学生" + id + "', '男', '2010-01-01 00:00:00', 3, null)");
+        }
+
+        internal static object Name(IQConnection db, string id)
+        {
+            return db.ExecuteToOneValue("select name from student where studentid = '" + id + "'");
+        }
+
         [Fact]
         public void OnADatabaseAppendUpdateAndDeleteKeepTheChangeAndTheEventSqlTakesItsValues()
         {
             IQConnection db = School();
             string xml = File.ReadAllText(Path.Combine(Settings.Root, "samples", "input-school.xml"))
                 .Replace("</QInput>", "<Event Tm=\"1\">update student set score = 60 where studentid = @studentid and classid = @classid</Event></QInput>");
+            for (int tm = 2; tm <= 5; tm++)
+                xml = xml.Replace("</QInput>", "<Event Tm=\"" + tm + "\">insert into class (classid, classname) values (130" + tm + ", @studentid || @name)</Event></QInput>");
             InputHelper h = new InputHelper();
             h.ReadFromXML(xml, db);
             h.InputLib.SetParam("classid", "3");
@@ -47,6 +67,8 @@ namespace BackEnd.Tests.Input
             h.FieldInitSetVal("studentid", "S905");
             h.RecordDelete();
             Assert.Null(db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+            // Events 2 to 5 ran once each (a second run breaks the key) with the record's values.
+            Assert.Equal(4, Convert.ToInt32(db.ExecuteToOneValue("select count(*) from class where classid between 1302 and 1305 and classname = 'S905赵七'")));
         }
     }
 }

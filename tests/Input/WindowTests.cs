@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -112,6 +113,8 @@ namespace BackEnd.Tests.Input
             };
         }
 
+        private static readonly Func<Form, bool> Yes = Dialog("删除确认", f => Click(f, "Yes"));
+
         private static void Pick(ListView lv, int index)
         {
             lv.SelectedItems.Clear();
@@ -162,72 +165,86 @@ namespace BackEnd.Tests.Input
         [Fact]
         public void ShowListFrmListsAddsModifiesViewsDeletesAndRefreshes()
         {
-            Run(() => new IxmeVio.Net.InputCS.QHelper().ShowListFrm(InputTests.Template),
-                ListForm(lv => lv.Items.Count == 4, (f, lv) =>
+            IQConnection db = DatabaseTests.School();
+            DatabaseTests.Seed(db, "W001", "W002");
+            int asked = 0;
+            Run(() => new IxmeVio.Net.InputCS.QHelper().ShowListFrm(DatabaseTests.Template("W")),
+                ListForm(lv => lv.Items.Count == 2, (f, lv) =>
                 {
-                    Assert.Equal(new[] { "学号", "姓名", "生日", "成绩" }, lv.Columns.Cast<ColumnHeader>().Select(c => c.Text));
-                    Assert.Equal(new[] { "S001", "张三", "2010-3-15", "92.5" }, lv.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+                    Assert.Equal(new[] { "学号", "姓名", "班级" }, lv.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+                    Assert.Equal(new[] { "W001", "学生W001", "3" }, lv.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+                    // The toolbar's blank placeholders are transparent.
+                    Assert.All(All(f).OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>(), i => Assert.Equal(0, ((Bitmap)i.Image).GetPixel(8, 8).A));
+                    // A BeforeListViewDel handler cancels the first delete.
+                    All(f).OfType<DatasEditControl>().Single().InputInfo.BeforeListViewDel += (s, e) => e.__cancel = ++asked == 1;
                     Tool(f, "新增");
                 }),
                 Dialog("添加学生", f =>
                 {
-                    Find<TextBox>(f, "studentid").Text = "S005";
+                    Find<TextBox>(f, "studentid").Text = "W003";
                     Find<TextBox>(f, "name").Text = "赵六";
                     Click(f, "确定");
                 }),
-                ListForm(lv => lv.Items.Count == 5, (f, lv) =>
+                ListForm(lv => lv.Items.Count == 3, (f, lv) =>
                 {
-                    Assert.Equal("赵六", lv.Items[0].SubItems[1].Text);
+                    Assert.Equal(new[] { "W003", "赵六", "3" }, lv.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                     Pick(lv, 1);
                     Tool(f, "修改");
                 }),
                 Dialog("修改学生", f =>
                 {
-                    Assert.Equal("张三", Find<TextBox>(f, "name").Text);
+                    Assert.Equal("学生W001", Find<TextBox>(f, "name").Text);
                     Find<TextBox>(f, "name").Text = "张三丰";
                     Click(f, "确定");
                 }),
                 ListForm(lv => lv.Items[1].SubItems[1].Text == "张三丰", (f, lv) =>
                 {
+                    Assert.Equal("张三丰", DatabaseTests.Name(db, "W001"));
                     MethodInfo dbl = typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
                     f.BeginInvoke((Action)(() => dbl.Invoke(lv, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) })));
                 }),
                 Dialog("修改学生", f =>
                 {
                     Assert.Equal("张三丰", Find<TextBox>(f, "name").Text);
+                    Assert.DoesNotContain(All(f), c => c.Text == "确定");
                     Click(f, "取消");
                 }),
                 ListForm(lv => true, (f, lv) => Tool(f, "删除")),
-                f =>
+                Yes,
+                ListForm(lv => asked == 1, (f, lv) =>
                 {
-                    if (f.Text != "删除确认") return false;
-                    Click(f, "Yes");
-                    return true;
-                },
-                ListForm(lv => lv.Items.Count == 4, (f, lv) =>
+                    Assert.Equal(3, lv.Items.Count);
+                    Assert.Equal("张三丰", DatabaseTests.Name(db, "W001"));
+                    Tool(f, "删除");
+                }),
+                Yes,
+                ListForm(lv => lv.Items.Count == 2, (f, lv) =>
                 {
-                    Assert.Equal("S005", lv.Items[0].Text);
+                    Assert.Null(DatabaseTests.Name(db, "W001"));
                     Tool(f, "刷新");
                 }),
-                ListForm(lv => lv.Items.Count == 4 && lv.Items[0].Text == "S001", (f, lv) =>
+                ListForm(lv => lv.Items.Count == 2 && lv.Items[0].Text == "W002", (f, lv) =>
                 {
-                    Assert.Equal("张三丰", lv.Items[0].SubItems[1].Text);
+                    Assert.Equal("W003", lv.Items[1].Text);
                     f.Close();
                 }));
+            db.ExecuteNonQuery("delete from student where studentid like 'W%'");
         }
 
         [Fact]
         public void DatasEditControlKeepsTheChangesUntilDataSave()
         {
-            IQConnection conn = InputTests.Students();
+            IQConnection db = DatabaseTests.School();
+            DatabaseTests.Seed(db, "D001", "D002", "D003");
             Form form = new Form();
             DatasEditControl ctl = new DatasEditControl();
             ctl.Dock = DockStyle.Fill;
             form.Controls.Add(ctl);
-            ctl.LoadFromXML(InputTests.Template, conn);
+            // Without the class's default, an added record has no old values.
+            ctl.LoadFromXML(DatabaseTests.Template("D").Replace(" Default=\"3\" DefaultTm=\"1\"", ""), db);
             ctl.SaveeAtLast();
             Run(() => form.ShowDialog(),
-                ListForm(lv => lv.Items.Count == 4, (f, lv) =>
+                ListForm(lv => lv.Items.Count == 3, (f, lv) =>
                 {
                     Pick(lv, 0);
                     Tool(f, "修改");
@@ -237,13 +254,45 @@ namespace BackEnd.Tests.Input
                     Find<TextBox>(f, "name").Text = "张三丰";
                     Click(f, "确定");
                 }),
-                ListForm(lv => lv.Items[0].SubItems[1].Text == "张三丰", (f, lv) =>
+                ListForm(lv => lv.Items[0].SubItems[1].Text == "张三丰", (f, lv) => Tool(f, "新增")),
+                Dialog("添加学生", f =>
                 {
-                    Assert.Equal("张三", InputTests.FirstStudent(conn, "name"));
-                    Assert.True(ctl.DataSave(true));
-                    Assert.Equal("张三丰", InputTests.FirstStudent(conn, "name"));
+                    Find<TextBox>(f, "studentid").Text = "D004";
+                    Find<TextBox>(f, "name").Text = "赵六";
+                    Find<ComboBox>(f, "classid").SelectedItem = "一年级三班";
+                    Click(f, "确定");
+                }),
+                ListForm(lv => lv.Items.Count == 4, (f, lv) =>
+                {
+                    Pick(lv, 2);
+                    Tool(f, "修改");
+                }),
+                Dialog("修改学生", f =>
+                {
+                    Find<TextBox>(f, "name").Text = "李四光";
+                    Click(f, "确定");
+                }),
+                ListForm(lv => lv.Items[2].SubItems[1].Text == "李四光", (f, lv) => Tool(f, "删除")),
+                Yes,
+                ListForm(lv => lv.Items.Count == 3, (f, lv) =>
+                {
+                    Pick(lv, 2);
+                    Tool(f, "删除");
+                }),
+                Yes,
+                ListForm(lv => lv.Items.Count == 2, (f, lv) =>
+                {
+                    Assert.Equal(new[] { "D004", "D001" }, lv.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    Assert.Equal("学生D001", DatabaseTests.Name(db, "D001"));
+                    Assert.NotNull(DatabaseTests.Name(db, "D003"));
+                    Assert.True(ctl.DataSave(false));
+                    Assert.Equal("张三丰", DatabaseTests.Name(db, "D001"));
+                    Assert.Equal(3, Convert.ToInt32(db.ExecuteToOneValue("select classid from student where studentid = 'D004' and name = '赵六'")));
+                    Assert.Null(DatabaseTests.Name(db, "D002"));
+                    Assert.Null(DatabaseTests.Name(db, "D003"));
                     f.Close();
                 }));
+            db.ExecuteNonQuery("delete from student where studentid like 'D%'");
         }
 
         [Fact]

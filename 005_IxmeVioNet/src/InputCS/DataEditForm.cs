@@ -18,10 +18,7 @@ namespace IxmeVio.Net.InputCS
             InitializeComponent();
             __item = item;
             __info = info;
-
-            // The item's Tag, if it holds a string dictionary, is the record being edited. A null
-            // item or any other Tag means add mode.
-            LoadData(info.InputLib.GetDataBase(string.Empty) as IQConnection, __item == null ? null : __item.Tag as Dictionary<string, string>);
+            __loadonload = true;
         }
 
         public DataEditForm(ListViewItem item, string xml, IQConnection conn)
@@ -115,7 +112,7 @@ namespace IxmeVio.Net.InputCS
             this.FormBorderStyle = __info.EnableResize ? FormBorderStyle.Sizable : FormBorderStyle.FixedDialog;
 
             // ReadOnly only takes effect here, so setting it after a LoadData call does not change
-            // the loaded view.
+            // the loaded view; the DataEditForm(item, info) constructor loads in Form2_Load.
             __info.EditViewLoad(__item, this, null, __readonly);
 
             ResizeMeByQReport();
@@ -138,9 +135,13 @@ namespace IxmeVio.Net.InputCS
             return sCaption;
         }
 
+        private bool __loadonload = false;
         private void Form2_Load(object sender, EventArgs e)
         {
-
+            // The item's Tag, if it holds a string dictionary, is the record being edited. A null
+            // item or any other Tag means add mode.
+            if (__loadonload)
+                LoadData(__info.InputLib.GetDataBase(string.Empty) as IQConnection, __item == null ? null : __item.Tag as Dictionary<string, string>);
         }
 
         private void ResizeMeByQReport()

@@ -258,8 +258,8 @@ namespace IxmeVio.Net.InputCS
             e.__change = enumListViewDataChangeType.enumDataChangeNone;
         }
         /// <summary>
-        /// An item that already has a pending entry only loses that entry, and no delete is queued
-        /// for it. Only items not yet in the list get a delete entry.
+        /// An item that already has a pending entry loses that entry. A pending append is then
+        /// forgotten; any other item gets a delete entry.
         /// </summary>
         private void InputInfo_BeforeListViewDel(object sender, ListViewChangeEventArgs e)
         {
@@ -268,7 +268,9 @@ namespace IxmeVio.Net.InputCS
                 if (arg == null) continue;
                 if (!ReferenceEquals(arg.__item, e.__item)) continue;
                 __datachangelist.Remove(arg);
-                return;
+                if (arg.__change == enumListViewDataChangeType.enumDataChangeNone)
+                    return;
+                break;
             }
             __datachangelist.Add(e);
             e.__change = enumListViewDataChangeType.enumDataChangeDel;

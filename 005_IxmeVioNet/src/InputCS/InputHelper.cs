@@ -203,7 +203,7 @@ namespace IxmeVio.Net.InputCS
                 ee.__item = __item;
                 BeforeEditViewCreateChild(this, ee);
                 // A handler may fill old and new values in the event args. These replace the
-                // loaded values only when both dictionaries are non-empty.
+                // loaded values only when the new values are non-empty.
                 this.DataFromChangeEventArgs(ee);
             }
             //分别构建编辑控件
@@ -754,6 +754,8 @@ namespace IxmeVio.Net.InputCS
                 ListViewChangeEventArgs e = new ListViewChangeEventArgs(fieldOldVals, fieldNewVals);
                 e.__item = item;
                 this.BeforeListViewDel(this, e);
+                if (e.__cancel)
+                    return false;
             }
             RecordDelete();
             //删除列表项
@@ -818,8 +820,6 @@ namespace IxmeVio.Net.InputCS
         internal void DataFromChangeEventArgs(ListViewChangeEventArgs e)
         {
             if (e.__fieldNewVals.Count == 0)
-                return;
-            if (e.__fieldOldVals.Count == 0)
                 return;
             fieldNewVals.Clear();
             fieldOldVals.Clear();

@@ -979,7 +979,6 @@ namespace IxmeVio.Net.InputLib
             }
             try
             {
-                this.InputLib.DoEvent(2);
                 string SQLDEL = string.Format("delete from {0} where {1}", this.GetTableName(), this.GetSelectCondition());
                 if (__operatedateinmem)
                     return;
