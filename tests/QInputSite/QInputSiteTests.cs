@@ -39,7 +39,7 @@ namespace BackEnd.Tests.QInputSite
                 Assert.True(site.GetResponse(WebUtility.HtmlDecode(m.Groups[1].Value)).IsSuccessStatusCode, m.Value);
         }
 
-        // Adds a student of class 2 on WebForm1's add form, then goes back to the list.
+        // Adds a student of class 3 on WebForm1's add form, then goes back to the list.
         private static void Add(SiteClient site, string id, string name)
         {
             site.Get("WebForm1.aspx");
