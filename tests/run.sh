@@ -21,6 +21,8 @@ dotnet build BackEnd.slnx -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 export DISPLAY=${DISPLAY:-:99}
 start xvfb Xvfb "$DISPLAY" -screen 0 1280x1024x24
 for i in $(seq 50); do [ -S "/tmp/.X11-unix/X${DISPLAY#:}" ] && break; sleep 0.2; done
+# Mono's file dialogs open in the Desktop folder and, where it is missing (a fresh machine), stop on a message box.
+export XDG_DESKTOP_DIR="$LOGS"
 
 # --- services (each part adds its own start line here) ---
 # The portal from a copy whose templates (xml/ is samples/) name the SQL Server stand-in's SQL_PORT.
@@ -42,10 +44,12 @@ start sqlserver mono stubs/SqlServer/bin/Debug/SqlServer.exe "$SQL_PORT" "$LOGS/
 for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$SQL_PORT") 2>/dev/null && break; sleep 0.2; done
 
 sleep 3
-dotnet test BackEnd.slnx --no-build -nologo 2>&1 | tee "$LOGS/test.log"
+# A test that hangs (a window left waiting) ends the run after 5 minutes and counts as failed.
+dotnet test BackEnd.slnx --no-build -nologo --blame-hang-timeout 5m --blame-hang-dump-type none 2>&1 | tee "$LOGS/test.log"
 rc=${PIPESTATUS[0]}
 line=$(grep -E "^(Passed|Failed)!" "$LOGS/test.log" | tail -1)
 passed=$(echo "$line" | sed -E 's/.*Passed: *([0-9]+).*/\1/'); failed=$(echo "$line" | sed -E 's/.*Failed: *([0-9]+),.*/\1/')
 [ -n "$line" ] || { passed=0; failed=1; }
+grep -q "^Test Run Aborted" "$LOGS/test.log" && failed=$((failed+1))
 echo "$passed passed, $failed failed"
 exit $rc
