@@ -56,14 +56,19 @@ namespace BackEnd.Tests.Wcf
         [Fact]
         public void AddNewAndUpdateReachTheDatabase()
         {
-            IQConnection conn = Open();
-            conn.ExecuteNonQuery("delete from class where classid = 92");
-            IQRecordset rs = conn.Execute("select * from class where classid = 92");
+            AddClass(Open(), 92, "九二班");
+        }
+
+        // Adds the class through a recordset's AddNew and Update, and reads it back.
+        private static void AddClass(IQConnection conn, int classid, string classname)
+        {
+            conn.ExecuteNonQuery("delete from class where classid = " + classid);
+            IQRecordset rs = conn.Execute("select * from class where classid = " + classid);
             rs.AddNew();
-            rs.SetCollect("classid", 92);
-            rs.SetCollect("classname", "九二班");
+            rs.SetCollect("classid", classid);
+            rs.SetCollect("classname", classname);
             rs.Update();
-            Assert.Equal("九二班", conn.ExecuteToOneValue("select classname from class where classid = 92"));
+            Assert.Equal(classname, conn.ExecuteToOneValue("select classname from class where classid = " + classid));
         }
 
         [Fact]
@@ -102,13 +107,7 @@ namespace BackEnd.Tests.Wcf
             conn.Open();
             Assert.Equal("class", conn.GetTableName(0));
             Assert.False(conn.IsOracle);
-            conn.ExecuteNonQuery("delete from class where classid = 93");
-            IQRecordset rs = conn.Execute("select * from class where classid = 93");
-            rs.AddNew();
-            rs.SetCollect("classid", 93);
-            rs.SetCollect("classname", "九三班");
-            rs.Update();
-            Assert.Equal("九三班", conn.ExecuteToOneValue("select classname from class where classid = 93"));
+            AddClass(conn, 93, "九三班");
         }
 
         private static void Answer(string typed, string keys)
