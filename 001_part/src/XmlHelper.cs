@@ -307,7 +307,7 @@ public class XmlHelper
                     if (string.IsNullOrEmpty(name)) { name = account; }
                     if (account.ToLower() == __account.ToLower())
                     {
-                        if (password.ToLower() == __pass.ToLower())
+                        if (password == __pass)
                         {
                             List<string> grups = GetGroups(XmlHelper.XmlFindChild(users, "Groups"), __account);
                             page.Session["QGrupNames"] = grups;

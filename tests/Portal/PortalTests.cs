@@ -37,6 +37,12 @@ namespace BackEnd.Tests.Portal
                 Assert.Equal("/QLogin.aspx", site.Url.AbsolutePath);
                 Assert.Contains("密码错误.", site.Html);
             }
+            // The password's case counts.
+            using (SiteClient site = SignIn("admin", "ADMIN123"))
+            {
+                Assert.Equal("/QLogin.aspx", site.Url.AbsolutePath);
+                Assert.Contains("密码错误.", site.Html);
+            }
         }
 
         [Fact]
