@@ -31,7 +31,9 @@ namespace IxmeVio.Net.Wcf
 
         public void Close()
         {
-            
+            if (client != null)
+                client.Close();
+            client = null;
         }
 
         public string ConnStr
@@ -145,6 +147,7 @@ namespace IxmeVio.Net.Wcf
         //打开数据源
         public void Open()
         {
+            Close();
             Global.epAddress = new System.ServiceModel.EndpointAddress(__conn);
             client = new MyDataWCF();
             LoadTableNames();

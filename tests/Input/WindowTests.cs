@@ -240,12 +240,16 @@ namespace BackEnd.Tests.Input
             DatasEditControl ctl = new DatasEditControl();
             ctl.Dock = DockStyle.Fill;
             form.Controls.Add(ctl);
-            // Without the class's default, an added record has no old values.
-            ctl.LoadFromXML(DatabaseTests.Template("D").Replace(" Default=\"3\" DefaultTm=\"1\"", ""), db);
+            // Without the class's default, an added record has no old values; a second show field
+            // captioned 姓名 gets no column.
+            ctl.LoadFromXML(DatabaseTests.Template("D").Replace(" Default=\"3\" DefaultTm=\"1\"", "").Replace("<Show Caption=\"班级\"", "<Show Caption=\"姓名\" Field=\"sex\" /><Show Caption=\"班级\""), db);
             ctl.SaveeAtLast();
+            enumListViewDataChangeType appended = enumListViewDataChangeType.enumDataChangeNone;
+            ctl.InputInfo.AfterListViewAppend += (s, e) => appended = e.__change;
             Run(() => form.ShowDialog(),
                 ListForm(lv => lv.Items.Count == 3, (f, lv) =>
                 {
+                    Assert.Equal(new[] { "D001", "学生D001", "3" }, lv.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                     Pick(lv, 0);
                     Tool(f, "修改");
                 }),
@@ -254,7 +258,11 @@ namespace BackEnd.Tests.Input
                     Find<TextBox>(f, "name").Text = "张三丰";
                     Click(f, "确定");
                 }),
-                ListForm(lv => lv.Items[0].SubItems[1].Text == "张三丰", (f, lv) => Tool(f, "新增")),
+                ListForm(lv => lv.Items[0].SubItems[1].Text == "张三丰", (f, lv) =>
+                {
+                    Assert.Equal("3", lv.Items[0].SubItems[2].Text);
+                    Tool(f, "新增");
+                }),
                 Dialog("添加学生", f =>
                 {
                     Find<TextBox>(f, "studentid").Text = "D004";
@@ -264,6 +272,8 @@ namespace BackEnd.Tests.Input
                 }),
                 ListForm(lv => lv.Items.Count == 4, (f, lv) =>
                 {
+                    Assert.Equal(enumListViewDataChangeType.enumDataChangeAppend, appended);
+                    Assert.NotEqual(enumListViewDataChangeType.enumDataChangeNone, appended);
                     Pick(lv, 2);
                     Tool(f, "修改");
                 }),
@@ -285,6 +295,11 @@ namespace BackEnd.Tests.Input
                     Assert.Equal(new[] { "D004", "D001" }, lv.Items.Cast<ListViewItem>().Select(i => i.Text));
                     Assert.Equal("学生D001", DatabaseTests.Name(db, "D001"));
                     Assert.NotNull(DatabaseTests.Name(db, "D003"));
+                    // A change that fails (D004 taken meanwhile) stays with the ones after it for the next save.
+                    DatabaseTests.Seed(db, "D004");
+                    Assert.False(ctl.DataSave(false));
+                    Assert.Equal("张三丰", DatabaseTests.Name(db, "D001"));
+                    db.ExecuteNonQuery("delete from student where studentid = 'D004'");
                     Assert.True(ctl.DataSave(false));
                     Assert.Equal("张三丰", DatabaseTests.Name(db, "D001"));
                     Assert.Equal(3, Convert.ToInt32(db.ExecuteToOneValue("select classid from student where studentid = 'D004' and name = '赵六'")));

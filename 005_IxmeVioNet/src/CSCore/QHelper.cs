@@ -69,6 +69,7 @@ namespace IxmeVio.Net.CSCore
             form.Name = "输出图片";
             form.Text = "输出图片";
             form.ShowDialog();
+            form.Dispose();
         }
 
     }

@@ -309,9 +309,11 @@ namespace IxmeVio.Net.CSCore
             // AutoScrollPosition is zero or negative, which shifts the scaled image left and up as
             // the user scrolls.
             cg.DrawImage(bmpCache, new Rectangle(AutoScrollPosition.X, AutoScrollPosition.Y, (int)(bmpCache.Width * __sale), (int)(bmpCache.Height * __sale)), 0, 0, bmpCache.Width, bmpCache.Height, GraphicsUnit.Pixel);
+            bmpCache.Dispose();
 
             cg.Dispose();
             g.DrawImage((Image)bmpView, 0, 0);
+            bmpView.Dispose();
         }
     }
 }

@@ -253,9 +253,9 @@ namespace IxmeVio.Net.InputCS
         }
         private void InputInfo_AfterListViewAppend(object sender, ListViewChangeEventArgs e)
         {
-            // DataSave treats the change type None as "append".
+            // DataSave inserts the entries marked as an append.
             __datachangelist.Add(e);
-            e.__change = enumListViewDataChangeType.enumDataChangeNone;
+            e.__change = enumListViewDataChangeType.enumDataChangeAppend;
         }
         /// <summary>
         /// An item that already has a pending entry loses that entry. A pending append is then
@@ -268,7 +268,7 @@ namespace IxmeVio.Net.InputCS
                 if (arg == null) continue;
                 if (!ReferenceEquals(arg.__item, e.__item)) continue;
                 __datachangelist.Remove(arg);
-                if (arg.__change == enumListViewDataChangeType.enumDataChangeNone)
+                if (arg.__change == enumListViewDataChangeType.enumDataChangeAppend)
                     return;
                 break;
             }
@@ -277,20 +277,21 @@ namespace IxmeVio.Net.InputCS
         }
         /// <summary>
         /// Applies the queued changes in list order with in-memory mode switched off, then restores
-        /// the mode. On any exception the list is cleared as well, so entries not yet applied are
-        /// dropped and false is returned.
+        /// the mode. On an exception only the entries already applied leave the list, so the failed
+        /// entry and those after it stay for the next save, and false is returned.
         /// </summary>
         public virtual bool DataSave(bool showerrormsg)
         {
             bool tmpop = ctlListView1.InputInfo.OperateDateInMem;
             ctlListView1.InputInfo.OperateDateInMem = false;
+            int applied = 0;
             try
             {
                 ctlListView1.InputInfo.FieldDisplays.Clear();
                 foreach (ListViewChangeEventArgs changedata in __datachangelist)
                 {
                     ctlListView1.InputInfo.DataFromChangeEventArgs(changedata);
-                    if (changedata.__change == enumListViewDataChangeType.enumDataChangeNone)
+                    if (changedata.__change == enumListViewDataChangeType.enumDataChangeAppend)
                     {
                         ctlListView1.InputInfo.RecordAppend();
                     }
@@ -303,12 +304,13 @@ namespace IxmeVio.Net.InputCS
                     {
                         ctlListView1.InputInfo.RecordUpdate();
                     }
+                    applied++;
                 }
             }
             catch (System.Exception ex)
             {
                 ctlListView1.InputInfo.OperateDateInMem = tmpop;
-                __datachangelist.Clear();
+                __datachangelist.RemoveRange(0, applied);
                 if (showerrormsg) MessageBox.Show(this.ctlListView1, ex.Message, "数据保存错误", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }

@@ -582,8 +582,13 @@ namespace IxmeVio.Net.InputCS
             while (!rds.EOF)
             {
                 ListViewItem item = null;
+                List<string> captions = new List<string>();
                 foreach (ShowField field in shows)
                 {
+                    // A repeated caption has no column of its own (see ListViewInitHeader).
+                    if (captions.Contains(field.CaptionText))
+                        continue;
+                    captions.Add(field.CaptionText);
                     string sValue = GetShowFieldValue(field,  conn,  rds);
                     if (item == null)
                     {
@@ -636,6 +641,7 @@ namespace IxmeVio.Net.InputCS
             if (frm == null)
                 return;
             DialogResult ret = frm.ShowDialog(ower);
+            frm.Dispose();
             if (ret == DialogResult.OK)
             {
                 //插入到第0行，并着色
@@ -690,6 +696,7 @@ namespace IxmeVio.Net.InputCS
             if (frm == null)
                 return false;
             ret = frm.ShowDialog(ower);
+            frm.Dispose();
             if (ret == DialogResult.OK)
             {
                 ListViewUpdateItem(view, item);
@@ -776,10 +783,15 @@ namespace IxmeVio.Net.InputCS
             if (listView1.Columns.Count < subIndex)
                 subIndex = listView1.Columns.Count;
             int index = 0;
+            List<string> captions = new List<string>();
             foreach (ShowField field in shows)
             {
                 if (index >= subIndex)
                     break;
+                // A repeated caption has no column of its own (see ListViewInitHeader).
+                if (captions.Contains(field.CaptionText))
+                    continue;
+                captions.Add(field.CaptionText);
                 object oValue = FieldValueGetNew(field.Context);
                 string sValue = GetShowFieldValue(field, conn, oValue);
                 while (item.SubItems.Count <= index)

@@ -23,6 +23,7 @@ namespace IxmeVio.Net.InputCS
             __xml = xml;
             DataEditForm frm = new DataEditForm(xml);
             frm.ShowDialog();
+            frm.Dispose();
         }
         public void ShowListFrm(string xml)
         {
@@ -43,6 +44,7 @@ namespace IxmeVio.Net.InputCS
             frm.Load += new EventHandler(frm_Load);
             ctl.InputInfo.BeforeReadChildXML += new MyEventHandler<BeforeReadChildXMLEventArgs>(InputInfo_BeforeReadChildXML);
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace IxmeVio.Net.InputCS
 		/// <summary>
 		/// 什么也不做
 		/// </summary>
-		enumDataChangeNone		=	0,
+		enumDataChangeNone		=	-1,
 		/// <summary>
 		/// 添加
 		/// </summary>
