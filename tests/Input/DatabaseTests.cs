@@ -63,12 +63,26 @@ namespace BackEnd.Tests.Input
             h.FieldDisplays["name"] = new InputTests.Display(new string('长', 51));
             Assert.Contains("name---文本超长", Assert.Throws<Exception>(() => h.RecordUpdate()).Message);
             Assert.Equal("赵七", db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
+            // The template's SQL keeps its {classid}: in another class the student is not found.
+            h.InputLib.SetParam("classid", "1");
+            Assert.False(h.RecordSelect(true));
+            h.InputLib.SetParam("classid", "3");
 
             h.FieldInitSetVal("studentid", "S905");
             h.RecordDelete();
             Assert.Null(db.ExecuteToOneValue("select name from student where studentid = 'S905'"));
             // Events 2 to 5 ran once each (a second run breaks the key) with the record's values.
             Assert.Equal(4, Convert.ToInt32(db.ExecuteToOneValue("select count(*) from class where classid between 1302 and 1305 and classname = 'S905赵七'")));
+
+            // A date key read from the database finds its record, and SQL with a line break after
+            // the table name deletes from that table.
+            Seed(db, "S906");
+            InputHelper d = new InputHelper(Template("S906").Replace("from student where", "from student\nwhere").Replace("<Field Name=\"birthday\"", "<Field Name=\"birthday\" Key=\"1\""), db);
+            Assert.Equal("student", d.GetTableName());
+            d.FieldInitSetVal("studentid", "S906");
+            Assert.True(d.RecordSelect(true));
+            d.RecordDelete();
+            Assert.Null(Name(db, "S906"));
         }
     }
 }

@@ -70,6 +70,13 @@ namespace BackEnd.Tests.Input
             Assert.True(h.RecordSelect(true));
             Assert.Equal("张三", h.FieldValueGetNew("name"));
             Assert.Equal(new DateTime(2010, 3, 15), h.FieldValueGetOld("birthday"));
+
+            // A template naming the fields in another case than the data reads the same values.
+            InputHelper u = new InputHelper(File.ReadAllText(Template).Replace("\"studentid\"", "\"StudentID\"").Replace("\"name\"", "\"NAME\""), Students());
+            u.FieldInitSetVal("StudentID", "S001");
+            Assert.True(u.RecordSelect(true));
+            Assert.Equal("张三", u.FieldValueGetNew("NAME"));
+            Assert.Equal("张三", u.FieldValueGetOld("NAME"));
         }
 
         [Fact]
@@ -94,6 +101,17 @@ namespace BackEnd.Tests.Input
             Assert.Equal("studentid---关键字没填入有效值！name---文本超长，长度不应超过50！birthday---日期格式错误，应为yyyy-MM-dd！", h.CheckInputValue());
             Exception e = Assert.Throws<Exception>(() => h.RecordAppend());
             Assert.Contains("关键字没填入有效值", e.Message);
+        }
+
+        [Fact]
+        public void DFieldsMakeHtmlClosesOnlyTheCellsItOpens()
+        {
+            IxmeVio.Net.InputBase.DFields d = new IxmeVio.Net.InputBase.DFields();
+            d.ReadFromText("<Report><Input><HLines>100,100,100</HLines><VLines>20</VLines><Fields>"
+                + "<Field Type='LableField' Text='学号' x0='0' y0='0' x1='0' y1='0' />"
+                + "<Field Type='CuestmField' Text='studentid' x0='1' y0='0' x1='1' y1='0' />"
+                + "<Field Type='ListField' Text='name;sex' x0='2' y0='0' x1='2' y1='0' /></Fields></Input></Report>");
+            Assert.Equal("<table>\n  <tr>\n    <td>学号</td>\n    <td></td>\n    <td></td>\n</tr>\n</table>\n", d.MakeHtml());
         }
     }
 }

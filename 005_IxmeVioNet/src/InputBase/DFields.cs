@@ -81,12 +81,18 @@ namespace IxmeVio.Net.InputBase
         public void ReadFromXML(string filename)
         {
             FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
-            XmlDocument doc = new XmlDocument();
-            // A null resolver stops the load from fetching external DTDs or entities.
-            doc.XmlResolver = null;
-            doc.Load(fs);
-            ReadFromXML(doc);
-            fs.Close();
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                // A null resolver stops the load from fetching external DTDs or entities.
+                doc.XmlResolver = null;
+                doc.Load(fs);
+                ReadFromXML(doc);
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
         public void ReadFromText(string xml)
@@ -144,6 +150,7 @@ namespace IxmeVio.Net.InputBase
         public void ReadFromXML(System.Xml.XmlNode nodeRoot)
         {
             Fields.Clear();
+            if (nodeRoot == null) return;
             foreach (System.Xml.XmlNode node in nodeRoot.ChildNodes)
             {
                 if (node.Name != "Field") { continue; }
@@ -298,14 +305,14 @@ namespace IxmeVio.Net.InputBase
                     th = th.Replace(" rowspan=1", String.Empty);
                     th = th.Replace("style='width:0px'", String.Empty); //防止出现width:0
 
+                    html += th;
                     if (f is LableField)
                     {
-                        html += th + f.ToString();
+                        html += f.ToString();
                     }
                     else if (f is CuestmField)
                     {
-                        // With no handler attached, a data cell gets no opening tag of its own but
-                        // still gets its "</td>".
+                        // With no handler attached, a data cell stays empty.
                         if (BuildField != null)
                         {
                             BuildFieldEventArgs e = new BuildFieldEventArgs();
@@ -323,7 +330,7 @@ namespace IxmeVio.Net.InputBase
                             e.html = e.field;
                             BuildField(this, e);
 
-                            html += th + e.html;
+                            html += e.html;
                         }
                     }
                     html += "</td>\n";

@@ -72,15 +72,17 @@ namespace IxmeVio.Net.InputBase
         }
         public string BuildNewUI(IQConnection conn)
         {
+            IQConnection own = null;
             if (conn == null)
             {
-                conn = new IxmeVioDB();
+                conn = own = new IxmeVioDB();
                 conn.ConnStr = __report.GetConnectionString(string.Empty, false);
                 conn.Open();
             }
             __conn = conn;
             __rs = null;
             string str = __dfields.MakeHtml();
+            if (own != null) own.Close();
             str += "<input name='__isdatanewform' type='text' value='yes' style='display:none' />";
             return str;
         }
@@ -119,7 +121,7 @@ namespace IxmeVio.Net.InputBase
             foreach (QRField rf in __rfields)
             {
                 str = string.Empty;
-                if (string.IsNullOrEmpty(rf.DefaultValue))
+                if (!string.IsNullOrEmpty(rf.DefaultValue))
                 {
                     if (rf.DefaultValueType == enumQDefaultValueType.enumQSQLValue)//数据库取值
                     {
@@ -283,9 +285,14 @@ namespace IxmeVio.Net.InputBase
             wherel = wherel.Trim();
 
             int iWhere = sql.ToLower().IndexOf("where");
+            int iOrder = sql.ToLower().IndexOf("order by");
             if (iWhere > 0)
             {
                 sql = sql.Insert(iWhere + 5, " " + wherel + " and ");
+            }
+            else if (iOrder > 0)
+            {
+                sql = sql.Insert(iOrder, " where " + wherel + " ");
             }
             else
             {
@@ -333,7 +340,7 @@ namespace IxmeVio.Net.InputBase
                 defval = Convert.ToString(__rs.GetCollect(rf.Name));
                 if (rf.IsKeyColum)
                 {
-                    hidval = string.Format(@"<input name='__old{0}' type='text' value='{1}' style='display:none' />", rf.Name, defval);
+                    hidval = string.Format(@"<input name='__old{0}' type='text' value='{1}' style='display:none' />", rf.Name, System.Net.WebUtility.HtmlEncode(defval));
                 }
             }
             MultMap mm = FindByFieldName(e.field);
@@ -378,13 +385,13 @@ namespace IxmeVio.Net.InputBase
 
             if (e.x0 == e.x1 && e.y0 == e.y1)
             {
-                string html = string.Format(@"<input name='{0}' type='text' width={1} value='{2}' />", e.field, e.xpix1 - e.xpix0, defval);
+                string html = string.Format(@"<input name='{0}' type='text' width={1} value='{2}' />", e.field, e.xpix1 - e.xpix0, System.Net.WebUtility.HtmlEncode(defval));
                 e.html = html + hidval;
                 return;
             }
             else
             {
-                string html = string.Format(@"<textarea name='{0}' type='text' width={1}>{2}</textarea>", e.field, e.xpix1 - e.xpix0, defval);
+                string html = string.Format(@"<textarea name='{0}' type='text' width={1}>{2}</textarea>", e.field, e.xpix1 - e.xpix0, System.Net.WebUtility.HtmlEncode(defval));
                 e.html = html + hidval;
                 return;
             }
@@ -403,7 +410,7 @@ namespace IxmeVio.Net.InputBase
                 export.SetCurPageRange(pageno * pagecount, pageno * pagecount + pagecount);
             if (!export.ExportToHtmlFile(null))
             {
-                export.ExportToHtmlFile(null);
+                if (!export.ExportToHtmlFile(null)) throw new Exception("生成列表出错！");
             }
 
             int iCount = export.GetTotalLine(enumQPartPosition.enumQPosBody);

@@ -122,7 +122,7 @@ namespace IxmeVio.Net.InputLib
 			int k = result.IndexOf("group by");
 			if(i > 0)
 				result = oldsql.Insert(i+5, " "+ condition +" and ");
-			else if(j > 0)
+			else if(j > 0 && k < 0)
 				result = oldsql.Insert(j, " where "+ condition +" ");
 			else if ( k > 0 )
 				result = oldsql.Insert(k, " where "+ condition +" ");
@@ -200,6 +200,8 @@ namespace IxmeVio.Net.InputLib
                         IData.IQField f = Fields[i];
                         this.fieldsType[f.Name.ToLower()] = IData.QHelper.GetFieldType(f);
                     }
+                    if (rs != this.InputLib.Recordset)
+                        rs.Close();
                 }
             }
             object o = this.fieldsType[fieldname];
@@ -441,11 +443,11 @@ namespace IxmeVio.Net.InputLib
         /// <summary>
         /// 存放老数据的Hash表
         /// </summary>
-        protected Hashtable fieldOldVals = new Hashtable();
+        protected Hashtable fieldOldVals = new Hashtable(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// 存放新数据的Hash表
         /// </summary>
-        protected Hashtable fieldNewVals = new Hashtable();
+        protected Hashtable fieldNewVals = new Hashtable(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// 取对应字段的老值
         /// </summary>
@@ -540,9 +542,10 @@ namespace IxmeVio.Net.InputLib
                 }
                 else if (ft == typeof(System.DateTime))
                 {
+                    value = FormatValue(KeyName, val);
                     if (this.IsOrableDB)
                     {
-                        s = s + sp + KeyName + " = to_date('" + value.Replace("'", "''") + "','yyyy-MM-dd') ";
+                        s = s + sp + KeyName + " = to_date('" + value.Replace("'", "''") + "','yyyy-mm-dd hh24:mi:ss') ";
                     }
                     else
                     {
@@ -551,7 +554,7 @@ namespace IxmeVio.Net.InputLib
                 }
                 else if (ft == typeof(bool))
                 {
-                    if (value == "True")
+                    if (value == "1" || value.ToLower() == "true")
                         s = s + sp + KeyName + " = 1 ";
                     else
                         s = s + sp + KeyName + " = 0 ";
@@ -590,9 +593,10 @@ namespace IxmeVio.Net.InputLib
                     }
                     else if (ft == typeof(System.DateTime))
                     {
+                        value = FormatValue(KeyName, val);
                         if (this.IsOrableDB)
                         {
-                            s = s + sp + KeyName + " = to_date('" + value.Replace("'", "''") + "','yyyy-MM-dd') ";
+                            s = s + sp + KeyName + " = to_date('" + value.Replace("'", "''") + "','yyyy-mm-dd hh24:mi:ss') ";
                         }
                         else
                         {
@@ -647,7 +651,7 @@ namespace IxmeVio.Net.InputLib
             {
                 return false;
             }
-            string o = __inputlib.ReplaceByParam(this.InputLib.SQL);
+            string o = this.InputLib.SQL;
             this.InputLib.SQL = s;
             bool r = this.InputLib.OpenRecordset();
             this.InputLib.SQL = o;
@@ -953,12 +957,12 @@ namespace IxmeVio.Net.InputLib
         {
             string s = __inputlib.ReplaceByParam(this.InputLib.SQL);
             s = s.ToLower();
-            s = s.Replace("from", __split);
+            s = System.Text.RegularExpressions.Regex.Replace(s, @"\bfrom\b", __split);
             string[] ss = s.Split(__split.ToCharArray());
             if (ss.Length < 2)
                 return string.Empty;
             s = ss[1].Trim();
-            s = s.Replace(" ", __split);
+            s = System.Text.RegularExpressions.Regex.Replace(s, @"\s", __split);
             ss = s.Split(__split.ToCharArray());
             if (ss.Length < 1)
                 return string.Empty;
@@ -1048,7 +1052,7 @@ namespace IxmeVio.Net.InputLib
                         {
                             Convert.ChangeType(value, ft);
                         }
-                        catch (FormatException)
+                        catch (Exception e) when (e is FormatException || e is OverflowException)
                         {
                             s = s + fn + "---数值格式错误！";
                         }
