@@ -98,6 +98,12 @@ namespace BackEnd.Tests.Portal
             {
                 // title is nvarchar(50): the page checks 50 characters, the save refuses 51.
                 Assert.Contains("id=\"title\" type=\"text\" value=\"\" onchange=\"javascript:checkStr(this.value,50)\"", Click(site, Button(site.Html, "AddBtn")));
+                // checkNum warns unless its pattern's match covers the whole value.
+                Assert.Contains("onchange=\"javascript:checkNum(this.value)\"", site.Html);
+                string number = Regex.Match(site.Html, "var pt=/(.*)/;").Groups[1].Value;
+                Func<string, bool> passes = v => { Match m = Regex.Match(v, number); return m.Index == 0 && m.Length == v.Length; };
+                Assert.True(passes("12") && passes("1.5") && passes("-3"));
+                Assert.False(passes("1a5"));
                 Assert.Contains("title---文本超长", Form(site, 101, new string('课', 51), "2026-10-01"));
                 Assert.Null(Db("select title from lesson where lessonid = 101"));
                 Assert.Contains("添加记录成功", Form(site, 101, "新课", "2026-10-01"));

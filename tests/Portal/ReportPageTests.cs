@@ -49,6 +49,9 @@ namespace BackEnd.Tests.Portal
             using (SiteClient site = PortalTests.SignIn("guest", "guest123"))
             {
                 Assert.Contains("没能在服务器上找到文件:\nnone.xml", site.Get("QReport.aspx?xml=none.xml"));
+                // The name is shown as text; an item without "=" in the query string is passed over.
+                Assert.Contains("没能在服务器上找到文件:\na&lt;b &amp; &quot;c&quot;.xml", site.Get("QReport.aspx?xml=" + Uri.EscapeDataString("a<b & \"c\".xml")));
+                Assert.Contains("没能在服务器上找到文件:\nnone.xml", site.Get("QReport.aspx?print&xml=none.xml"));
             }
         }
 

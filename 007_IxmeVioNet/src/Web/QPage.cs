@@ -78,17 +78,17 @@ namespace IxmeVio.Net.Web
 			key=key.ToLower();
 			foreach(string s in Request.QueryString.Keys)
 			{
-				string s1=s.ToLower();
+				string s1=s?.ToLower();
 				if(s1==key) return Request.QueryString[s];
 			}
 			foreach(string s in Request.Form.Keys)
 			{
-				string s1=s.ToLower();
+				string s1=s?.ToLower();
 				if(s1==key) return Request.Form[s];
 			}
 			foreach(string s in Request.Params.AllKeys)
 			{
-				string s1=s.ToLower();
+				string s1=s?.ToLower();
 				if(s1==key) return Request.Params[s];
 			}
 			return string.Empty;
@@ -188,7 +188,7 @@ namespace IxmeVio.Net.Web
 
 			string fileName=fromRequest?string.Empty:__xml;
 			if(!File.Exists(fileName))
-				fileName=MapPath(__xml);
+				fileName=MapMyPath(__xml);
 			if(!File.Exists(fileName))
 				fileName=MapMyPath("xml\\" + __xml);
 			if(!File.Exists(fileName))
@@ -212,7 +212,7 @@ namespace IxmeVio.Net.Web
 			else
 			{
 				string appath=MapPath(".");
-				LiteralControl lit=new LiteralControl("没能在服务器上找到文件:\n" + __xml);
+				LiteralControl lit=new LiteralControl("没能在服务器上找到文件:\n" + HttpUtility.HtmlEncode(__xml));
 				placeHolder.Controls.Add(lit);
 			}
 		}

@@ -448,7 +448,7 @@ namespace IxmeVio.Net.WebInput
 			IxmeVio.Net.InputLib.RealField realField=InputInfo.FindRealField(FieldName);
 			IxmeVio.Net.InputLib.Dic Dic=null;
 			if(realField!=null) Dic=realField.Dic;
-			cell.Controls.Add(CreateSelect(FieldName,GetFieldValue(),Dic,!realField.DicIsFillKey,realField.DicIsEnableEmpty,InputInfo.IsAppendState,width));
+			cell.Controls.Add(CreateSelect(FieldName,GetFieldValue(),Dic,realField!=null && !realField.DicIsFillKey,realField!=null && realField.DicIsEnableEmpty,InputInfo.IsAppendState,width));
 			cell.Controls.Add(CreateHidden(FieldName+"_old",GetFieldValue()));
 
 		}

@@ -712,7 +712,7 @@ namespace IxmeVio.Net.WebInput
 		// C# string encoding
 		internal static string StringEncode(string s) 
 		{
-			return s.Replace("'","\\'").Replace("\"","\\\"\\\"");
+			return s.Replace("\\","\\\\").Replace("'","\\'").Replace("\"","\\\"");
 		}
 		// URL encoding
 		internal static string UrlEncode(string s)

@@ -299,7 +299,7 @@ namespace IxmeVio.Net.WebInput
 		private string GenerateNumCheckScript()
 		{
 			// An empty value is not checked, so blank number fields pass.
-			string res="\r\n\t\t<script language='javascript'>\r\n\t\t\t<!--\r\n\t\t\t\tfunction checkNum(num)\r\n\t\t\t\t{\r\n\t\t\t\t\tvar pt=/([0-9]*).([0-9]*)/;\r\n\t\t\t\t\tvar r=num.match(pt);\r\n\t\t\t\t\tvar l=num.length;\r\n\t\t\t\t\tif(l>0)\r\n\t\t\t\t\t{\r\n\t\t\t\t\t\tif(r.index!=0||r.lastIndex!=l)alert(num+'---数值格式错误!');\r\n\t\t\t\t\t}\r\n\t\t\t\t}\r\n\t\t\t-->\r\n\t\t</script>\r\n\t\t\t";
+			string res="\r\n\t\t<script language='javascript'>\r\n\t\t\t<!--\r\n\t\t\t\tfunction checkNum(num)\r\n\t\t\t\t{\r\n\t\t\t\t\tvar pt=/-?([0-9]*)\\.?([0-9]*)/;\r\n\t\t\t\t\tvar r=num.match(pt);\r\n\t\t\t\t\tvar l=num.length;\r\n\t\t\t\t\tif(l>0)\r\n\t\t\t\t\t{\r\n\t\t\t\t\t\tif(r.index!=0||r.index+r[0].length!=l)alert(num+'---数值格式错误!');\r\n\t\t\t\t\t}\r\n\t\t\t\t}\r\n\t\t\t-->\r\n\t\t</script>\r\n\t\t\t";
 			return res;
 		}
 		

@@ -77,8 +77,8 @@ namespace IxmeVio.Net.WebInput
 			cell.Controls.Add(lit1);
 			#endregion
 
-			e1=StateArgs["ADD_ERROR"];
-			if(e1!=null)//表示是返回的编辑信息
+			if(e1==null) e1=StateArgs["ADD_ERROR"];
+			if(e1!=null)//表示是返回的编辑信息或准备记录时的错误
 			{
 				row=new TableRow();
 				cell=new TableCell();
@@ -86,7 +86,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Red;
-				cell.Text=e1;
+				cell.Text=HttpUtility.HtmlEncode(e1);
 			}
 			string e2=StateArgs["ADD_TIP"];
 			if(e2!=null)//表示是返回的编辑信息
@@ -97,7 +97,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Blue;
-				cell.Text=e2;
+				cell.Text=HttpUtility.HtmlEncode(e2);
 			}
 
 			MyControl.Controls.Add(table1);

@@ -124,6 +124,7 @@ namespace IxmeVio.Net.WebInput
 		private void CreateBoundColumn()
 		{
 			List<string> names=new List<string>();
+			List<string> captions=new List<string>();
 
 
 			QWebHelper _this=MyControl.GetHelper();
@@ -133,12 +134,12 @@ namespace IxmeVio.Net.WebInput
 
 			foreach(ShowField shfld in _this.ShowFields)
 			{
-				// The check is against captions, but the list below stores field names, so a
-				// caption repeats only when it matches an earlier field name.
-				if(names.Contains(shfld.CaptionText))
+				// A caption already used is skipped; names keeps the field names for the key columns.
+				if(captions.Contains(shfld.CaptionText))
 				{
 					continue;
 				}
+				captions.Add(shfld.CaptionText);
 				BoundColumn bfld=new BoundColumn();
 				bfld.HeaderText =  shfld.CaptionText;
 
@@ -230,7 +231,7 @@ namespace IxmeVio.Net.WebInput
 			IQConnection conn=InputLib.GetDataBase("") as IQConnection;
 			if(conn==null)
 			{
-				throw new Exception("打开数据源错误\n"+InputLib.GetConnStr(""));
+				throw new Exception("打开数据源错误");
 			}
 			IQRecordset rds=InputLib.Recordset as IQRecordset;
 			if(rds==null)return null;

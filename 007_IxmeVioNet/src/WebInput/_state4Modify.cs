@@ -128,6 +128,7 @@ namespace IxmeVio.Net.WebInput
 					}
 					_coll["MODIFY_ERROR"] = msg;
 					MyControl.ChangeState("modify",_coll);
+					MyControl.GetHelper().CloseDB();
 				}
 				else
 					MyControl.ChangeState("show");

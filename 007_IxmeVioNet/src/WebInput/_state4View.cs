@@ -79,7 +79,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Red;
-				cell.Text=e1;
+				cell.Text=ContentEncoder.HtmlEncode(e1);
 			}
 
 			MyControl.Controls.Add(table1);
