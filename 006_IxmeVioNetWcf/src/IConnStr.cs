@@ -47,37 +47,35 @@ namespace IxmeVio.Net.Wcf
             }
             set
             {
-                // Splitting on ';' and '=' has no escaping, so a password containing ';' or '=' is
-                // cut short when read back.
+                // Splitting on ';' has no escaping, so a password containing ';' is cut short when
+                // read back.
                 string[] ss = value.Split(";".ToCharArray());
                 foreach (string s in ss)
                 {
-                    // The key is matched by substring, not equality, so a part whose value
-                    // contains e.g. "URL" also sets that field; keys not present leave their field
-                    // unchanged.
-                    string[] ss2 = s.Split("=".ToCharArray());
-                    if (s.IndexOf("DotNetDBType") >= 0)
+                    // Keys not present leave their field unchanged.
+                    string[] ss2 = s.Split("=".ToCharArray(), 2);
+                    if (ss2[0].Trim() == "DotNetDBType")
                     {
                         // A part with no '=' sets the field to empty.
                         __type = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
-                    if (s.IndexOf("Data Source") >= 0)
+                    if (ss2[0].Trim() == "Data Source")
                     {
                         __host = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
-                    if (s.IndexOf("Initial Catalog") >= 0)
+                    if (ss2[0].Trim() == "Initial Catalog")
                     {
                         __db = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
-                    if (s.IndexOf("User ID") >= 0)
+                    if (ss2[0].Trim() == "User ID")
                     {
                         __user = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
-                    if (s.IndexOf("Password") >= 0)
+                    if (ss2[0].Trim() == "Password")
                     {
                         __pass = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
-                    if (s.IndexOf("URL") >= 0)
+                    if (ss2[0].Trim() == "URL")
                     {
                         __url = (ss2.Length >= 2) ? ss2[1] : string.Empty;
                     }
