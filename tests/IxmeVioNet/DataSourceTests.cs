@@ -82,6 +82,18 @@ namespace BackEnd.Tests.IxmeVioNet
             rs.MoveNext();
             Assert.Equal("Wang", rs.GetCollect("Name"));
             Assert.Equal(41, rs.GetCollect("age"));
+
+            // A string's indexer is no column; a reused converter takes a list of another type.
+            IQRecordset words = QHelper.ConnFromList(new List<string> { "ab", "cde" }).Execute("select * from words");
+            words.MoveLast();
+            Assert.Equal(3, words.GetCollect("Length"));
+            Type converter = typeof(IxmeVio.Net.Dataset.IxmeVio).Assembly.GetType("IxmeVio.Net.Dataset.List2DataSet");
+            object reused = Activator.CreateInstance(converter, true);
+            converter.GetMethod("SetListData").Invoke(reused, new object[] { people });
+            converter.GetMethod("GetDataSet").Invoke(reused, null);
+            converter.GetMethod("SetListData").Invoke(reused, new object[] { new List<string> { "ab", "cde" } });
+            DataSet again = (DataSet)converter.GetMethod("GetDataSet").Invoke(reused, null);
+            Assert.Equal(3, again.Tables[0].Rows[1]["Length"]);
         }
 
         [Fact]
@@ -135,6 +147,8 @@ namespace BackEnd.Tests.IxmeVioNet
             Assert.Equal(2, r2.RecordCount);
             r2.MoveNext();
             Assert.Equal("Bo", r2.GetCollect("Name"));
+            inline.ConnStr = "FILE=a,,Name\n1,x,Ann;Split=,";
+            Assert.Equal("Ann", inline.Execute("").GetCollect("Name"));
         }
 
         [Fact]

@@ -60,6 +60,11 @@ namespace BackEnd.Tests.SqlServer
             Assert.Equal(66.5, rs.GetCollect("score"));
 
             Assert.Equal("孙七", db.ExecuteToOneValue("select name from student where studentid = 'T050'"));
+            Assert.Null(db.Operate.ExeReturnValue("select name from student where studentid = 'T051'"));
+            // A join gives classid twice; the table keeps the first and every value its own column.
+            IQRecordset join = db.Execute("select s.name, s.classid, c.classid, c.classname from student s join class c on c.classid = s.classid where s.studentid = 'S003'");
+            Assert.Equal(2, join.GetCollect("classid"));
+            Assert.Equal("一年级二班", join.GetCollect("classname"));
             DataSet ds = db.Execute4DataSet("select * from student where classid = 50");
             Assert.Single(ds.Tables);
             Assert.Equal("T050", ds.Tables[0].Rows[0]["studentid"]);
@@ -84,6 +89,11 @@ namespace BackEnd.Tests.SqlServer
             rs.Update();
             Assert.Equal("钱老师", db.ExecuteToOneValue("select teacher from class where classid = 40"));
             Assert.Equal(1L, Convert.ToInt64(db.ExecuteToOneValue("select count(*) from class where classid = 40")));
+
+            rs = db.Execute("select * from class where classid = 40");
+            rs.Delete();
+            rs.Update();
+            Assert.Equal(0L, Convert.ToInt64(db.ExecuteToOneValue("select count(*) from class where classid = 40")));
         }
 
         [Fact]
@@ -104,6 +114,12 @@ namespace BackEnd.Tests.SqlServer
             Assert.StartsWith("<Recordset>", xml.TrimStart('\uFEFF'));
             Assert.Contains("IsKey=\"true\"", xml);
             Assert.Contains("六年级", xml);
+
+            // A second export still names the fields, and SQL without a from exports too.
+            QTable rs = (QTable)db.Execute("select * from class where classid = 60");
+            rs.WriteToMemoryStream();
+            Assert.Contains("IsKey=\"true\"", Encoding.UTF8.GetString(rs.WriteToMemoryStream().ToArray()));
+            Assert.True(db.WriteDBToZIP(new MemoryStream(), "select 6 * 7"));
         }
 
         [Fact]

@@ -80,25 +80,31 @@ public class DataOperateOleDb : IDataOperate
             DataTable dt = new DataTable();
             // Tables are listed first, then views with a "(View)" suffix, so callers have to strip
             // that suffix before using a view name.
-            dt = cnn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
-            foreach (DataRow drTable in dt.Rows)
+            try
             {
-                string strTmp = drTable["TABLE_NAME"].ToString();
-                array.Add(strTmp);
+                dt = cnn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
+                foreach (DataRow drTable in dt.Rows)
+                {
+                    string strTmp = drTable["TABLE_NAME"].ToString();
+                    array.Add(strTmp);
+                }
+                dt = cnn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "VIEW" });
+                foreach (DataRow drTable in dt.Rows)
+                {
+                    string strTmp = drTable["TABLE_NAME"].ToString();
+                    strTmp += "(View)";
+                    array.Add(strTmp);
+                }
             }
-            dt = cnn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "VIEW" });
-            foreach (DataRow drTable in dt.Rows)
+            finally
             {
-                string strTmp = drTable["TABLE_NAME"].ToString();
-                strTmp += "(View)";
-                array.Add(strTmp);
-            }
-            // Only the temporary connection is closed; an injected one stays open for the caller.
-            // An exception before this point leaves the temporary one open.
-            if (__cnn == null)
-            {
-                cnn.Close();
-                cnn.Dispose();
+                // Only the temporary connection is closed, also after an exception; an injected one
+                // stays open for the caller.
+                if (__cnn == null)
+                {
+                    cnn.Close();
+                    cnn.Dispose();
+                }
             }
             return array;
         }

@@ -36,16 +36,21 @@ namespace IxmeVio.Net.Dataset
                 cnn = this.NewConnection();
                 cnn.Open();
             }
-            DbCommand myCmd = this.NewDbCommand();
-            myCmd.Connection = cnn;
-            myCmd.CommandText = strSql;
-            int v = myCmd.ExecuteNonQuery();
-            if (this.__cnn == null)
+            try
             {
-                cnn.Close();
-                cnn.Dispose();
+                DbCommand myCmd = this.NewDbCommand();
+                myCmd.Connection = cnn;
+                myCmd.CommandText = strSql;
+                return myCmd.ExecuteNonQuery();
             }
-            return v;
+            finally
+            {
+                if (this.__cnn == null)
+                {
+                    cnn.Close();
+                    cnn.Dispose();
+                }
+            }
         }
         /// <summary>
         /// 返回第一张表
@@ -55,7 +60,7 @@ namespace IxmeVio.Net.Dataset
         public DataTable ExeReturnDataTable(string strSql)
         {
             DataSet ds = ExeReturnDataSet(strSql);
-            if (ds.Tables.Count < 2) return null;
+            if (ds.Tables.Count < 1) return null;
             return ds.Tables[0];
         }
 
@@ -95,8 +100,8 @@ namespace IxmeVio.Net.Dataset
                     if (dc == typeof(string) && size is int && (int)size > 0) dcn.MaxLength = (int)size;
                     try
                     {
-                        htColumnName[fn] = dt1.Columns.Count;
                         dt1.Columns.Add(dcn);
+                        htColumnName[fn] = i;
                         lColumnName.Add(fn);
                     }
                     catch { }
@@ -108,7 +113,7 @@ namespace IxmeVio.Net.Dataset
                     foreach (string s in lColumnName)
                     {
                         int i = Convert.ToInt32(htColumnName[s]);
-                        dr[i] = myDataReader[i];
+                        dr[s] = myDataReader[i];
                     }
                 }
                 dt1.AcceptChanges();
@@ -157,14 +162,20 @@ namespace IxmeVio.Net.Dataset
                 cnn = this.NewConnection();
                 cnn.Open();
             }
-            DbCommand myCmd = this.NewDbCommand();
-            myCmd.Connection = cnn;
-            myCmd.CommandText = strSql;
-            strValue = myCmd.ExecuteScalar().ToString();
-            if (this.__cnn == null)
+            try
             {
-                cnn.Close();
-                cnn.Dispose();
+                DbCommand myCmd = this.NewDbCommand();
+                myCmd.Connection = cnn;
+                myCmd.CommandText = strSql;
+                strValue = myCmd.ExecuteScalar()?.ToString();
+            }
+            finally
+            {
+                if (this.__cnn == null)
+                {
+                    cnn.Close();
+                    cnn.Dispose();
+                }
             }
             return strValue;
         }

@@ -297,6 +297,7 @@ namespace IxmeVio.Net.Dataset
             {
                 dlg.__conn.CloneTo(__conn);
             }
+            dlg.Dispose();
             return ret;
         }
         private void LoadTableNames()

@@ -18,6 +18,8 @@ namespace IxmeVio.Net.Dataset
         public void SetListData(IList value)
         {
             m_Value = value;
+            m_Type = null;
+            m_DataSet = null;
         }
         /// <summary>
         /// Returns null when no list has been set. For an empty list it returns a DataSet with one
@@ -76,8 +78,8 @@ namespace IxmeVio.Net.Dataset
             
             
 
-            // The same cached DataSet is returned on every call. A second call appends more rows
-            // to the existing table, and Dispose destroys the set handed out here.
+            // The same cached DataSet is returned on every call until SetListData gives a new list.
+            // A second call adds another table to it, and Dispose destroys the set handed out here.
             return m_DataSet;
         }
         DataSet m_DataSet = null;
@@ -228,8 +230,8 @@ namespace IxmeVio.Net.Dataset
         private DataColumn CreateDataColumn(PropertyInfo value)
         {
             // Only properties whose type comes from the core library (int, string, DateTime and
-            // the like) become columns. Properties of custom types are skipped.
-            if (!value.PropertyType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase))
+            // the like) become columns. Properties of custom types and indexers are skipped.
+            if (!value.PropertyType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase) || value.GetIndexParameters().Length > 0)
             {
                 return null;
             }
@@ -240,9 +242,8 @@ namespace IxmeVio.Net.Dataset
          }
         private DataColumn CreateDataColumn(FieldInfo value)
         {
-            // The test here is inverted compared with properties. It looks at the module of the
-            // declaring member, not at the field type.
-            if (value.Module.ScopeName.Equals("CommonLanguageRuntimeLibrary", StringComparison.InvariantCultureIgnoreCase))
+            // As with properties, only fields whose type comes from the core library become columns.
+            if (!value.FieldType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase))
             {
                 return null;
 

@@ -189,9 +189,9 @@ namespace IxmeVio.Net.Dataset
             str = substrs[1].Trim();
 
             // Spaces are turned into the same separator so the first token after "from" ends at
-            // the first space.
+            // the first space, tab or line break.
             str = str.Replace(" ", __split);
-            substrs = str.Split(__split.ToCharArray());
+            substrs = str.Split((__split + "\t\r\n").ToCharArray());
             if (substrs.Length < 1) return string.Empty;
 
             return substrs[0];
@@ -384,9 +384,9 @@ namespace IxmeVio.Net.Dataset
             if (nCurrentLineNo < 0) return;
             if (!(nCurrentLineNo < __datatable.Rows.Count)) return;
 
-            // Removing the row shifts later rows up, so the cursor ends up on the following record
-            // without moving.
-            __datatable.Rows.RemoveAt(nCurrentLineNo);
+            // The row is only marked deleted, so the next Update deletes the record; the cursor
+            // stays on it until a Move.
+            __datatable.Rows[nCurrentLineNo].Delete();
         }
 
         /// <summary>
@@ -541,7 +541,7 @@ namespace IxmeVio.Net.Dataset
 
         /// <summary>
         /// Side effect: every column is renamed to "_0", "_1", and so on after its real name is
-        /// written out, so the table's names change permanently.
+        /// written out; WriteToMemoryStream gives the names back after the write.
         /// </summary>
         private XmlDocument WriteDateFieldsToXML()
         {
@@ -591,8 +591,8 @@ namespace IxmeVio.Net.Dataset
         public MemoryStream WriteToMemoryStream()
         {
             DataTable t = __datatable;
-            // The table is renamed "R" only for the export and then given back TableName. A name
-            // it had before construction is not restored when GetTableName was empty.
+            // The table is renamed "R" only for the export and then given back its name.
+            string tablename = t.TableName;
             t.TableName = "R";
 
             MemoryStream ms = new MemoryStream();
@@ -617,11 +617,12 @@ namespace IxmeVio.Net.Dataset
             curSet.Tables.Add(t);
             curSet.WriteXml((Stream)ms);
             curSet.Tables.Remove(t);
+            for (int i = 0; i < t.Columns.Count; i++) t.Columns[i].ColumnName = fieldnames[i];
 
             if (curParent != null) curParent.Tables.Add(t);
             writer.WriteLine("</Recordset>");
             writer.Flush();
-            t.TableName = TableName;
+            t.TableName = tablename;
             // The stream position is left at the end, so a caller must rewind it before reading.
             return ms;
         }

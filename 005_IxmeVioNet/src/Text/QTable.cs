@@ -73,10 +73,9 @@ namespace IxmeVio.Net.Text
                 string[] sfields = strLine.Split(this.m_split);
                 foreach (string sfield in sfields)
                 {
-                    // Empty header names are dropped, which shifts later names left against the
-                    // data columns. For example, "a,,b" gives the fields a and b at positions 0
-                    // and 1.
-                    if (!string.IsNullOrEmpty(sfield)) fieldnames.Add(sfield);
+                    // Empty header names are kept, so every name stays at its data column. For
+                    // example, "a,,b" gives the fields a, "" and b at positions 0, 1 and 2.
+                    fieldnames.Add(sfield);
                 }
 
                 int ncount = fieldnames.Count;
