@@ -203,7 +203,7 @@ namespace IxmeVio.Net.InputBase
             if (comboxvalues == null) return str + "</select>\n";
             foreach (KeyValuePair<string, string> kp in comboxvalues)
             {
-                string kstr = string.Format(@"  <option value='{0}' selected='false'>{1}</option>" + "\n", kp.Key, kp.Value);
+                string kstr = string.Format(@"  <option value='{0}' selected='false'>{1}</option>" + "\n", System.Net.WebUtility.HtmlEncode(kp.Key), System.Net.WebUtility.HtmlEncode(kp.Value));
                 if (!string.IsNullOrEmpty(defval))
                 {
                     if (defval == kp.Key || defval == kp.Value)

@@ -366,15 +366,15 @@ namespace IxmeVio.Net.InputBase
                         string v = map.GetValue(i);
                         if (rf.DicFillKey && k == defval)
                         {
-                            html += string.Format(@"<option selected='selected' value='{0}'>{1}</option>", k, v);
+                            html += string.Format(@"<option selected='selected' value='{0}'>{1}</option>", System.Net.WebUtility.HtmlEncode(k), System.Net.WebUtility.HtmlEncode(v));
                         }
                         else if (!rf.DicFillKey && v == defval)
                         {
-                            html += string.Format(@"<option selected='selected' value='{0}'>{1}</option>", k, v);
+                            html += string.Format(@"<option selected='selected' value='{0}'>{1}</option>", System.Net.WebUtility.HtmlEncode(k), System.Net.WebUtility.HtmlEncode(v));
                         }
                         else
                         {
-                            html += string.Format(@"<option value='{0}'>{1}</option>", k, v);
+                            html += string.Format(@"<option value='{0}'>{1}</option>", System.Net.WebUtility.HtmlEncode(k), System.Net.WebUtility.HtmlEncode(v));
                         }
                     }
                 }
