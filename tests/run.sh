@@ -35,7 +35,7 @@ rm -rf "$LOGS/portal-nousers"; cp -r portal "$LOGS/portal-nousers"
 sed -i '/<QUsers>/,/<\/QUsers>/d' "$LOGS/portal-nousers/QProtel.config"
 start portal-nousers bash scripts/serve-site.sh "$LOGS/portal-nousers" "$PORTAL_NOUSERS_PORT"
 # The sample input site, from a copy whose templates name the SQL Server stand-in's SQL_PORT.
-rm -rf "$LOGS/qinput"; cp -r 002_QInput "$LOGS/qinput"
+rm -rf "$LOGS/qinput"; cp -r QInput "$LOGS/qinput"
 sed -i "s/127\.0\.0\.1,14330;/127.0.0.1,$SQL_PORT;/" "$LOGS/qinput"/*.xml
 start qinput bash scripts/serve-site.sh "$LOGS/qinput" "$QINPUT_PORT"
 # The SQL Server stand-in on a fresh school database (samples/school.sql); wait until it listens.

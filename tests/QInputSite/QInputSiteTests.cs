@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BackEnd.Tests.QInputSite
 {
-    // The sample input site served by tests/run.sh (002_QInput on QINPUT_PORT): InputList.aspx with
+    // The sample input site served by tests/run.sh (QInput on QINPUT_PORT): InputList.aspx with
     // list.xml (student.xml, class.xml), WebForm1.aspx with the web data entry on the chosen
     // template, both templates on the SQL Server stand-in's school database.
     public class QInputSiteTests

@@ -18,7 +18,7 @@ namespace BackEnd.Tests.Wcf
 
         public WcfServer()
         {
-            string dir = Path.Combine(Settings.Root, "006_IxmeVioNetWcf", "Host", "bin", "Debug");
+            string dir = Path.Combine(Settings.Root, "IxmeVio.Net.Wcf", "Host", "bin", "Debug");
             Ini = Path.Combine(dir, "wcf4qreport.ini");
             IniBefore = "[set]\nconn=DotNetDBType=Sql;Data Source=127.0.0.1," + Settings.SqlPort
                 + ";Initial Catalog=" + Catalog + ";User ID=sa;Password=sa\n";
