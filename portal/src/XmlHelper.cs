@@ -87,13 +87,13 @@ public class XmlHelper
         user += ";"; user = user.Insert(0, ";"); user = user.ToLower();
         if (users.IndexOf(user) >= 0) { return true; }
 
-        List<string> grups = Session["QGrupNames"] as List<string>;
-        if (grups == null) { return false; }
-        foreach (string grup in grups)
+        List<string> groups = Session["QGrupNames"] as List<string>;
+        if (groups == null) { return false; }
+        foreach (string group in groups)
         {
-            string grup1 = grup;
-            grup1 += ";"; grup1 = grup1.Insert(0, ";"); grup1 = grup1.ToLower();
-            if (users.IndexOf(grup1) >= 0) { return true; }
+            string paddedGroup = group;
+            paddedGroup += ";"; paddedGroup = paddedGroup.Insert(0, ";"); paddedGroup = paddedGroup.ToLower();
+            if (users.IndexOf(paddedGroup) >= 0) { return true; }
         }
 
         return false;
@@ -133,26 +133,26 @@ public class XmlHelper
         return string.Empty;
     }
     
-    private static List<string> GetGroups(XmlNode nodeGroupus, string user)
+    private static List<string> GetGroups(XmlNode nodeGroups, string user)
     {
-        List<string> grpus = new List<string>();
-        if (nodeGroupus == null) { return grpus; }
-        if (string.IsNullOrEmpty(user)) { return grpus; }
-        if (nodeGroupus.Name != "Groups") { return grpus; }
+        List<string> groups = new List<string>();
+        if (nodeGroups == null) { return groups; }
+        if (string.IsNullOrEmpty(user)) { return groups; }
+        if (nodeGroups.Name != "Groups") { return groups; }
         user = user.ToLower();
         user = user.Insert(0, ";"); user += ";";
-        foreach (XmlNode node in nodeGroupus.ChildNodes)
+        foreach (XmlNode node in nodeGroups.ChildNodes)
         {
             if (node is XmlElement && node.Name == "Group")
             {
-                string grup = XmlGetAttrib(node, "Name");
+                string group = XmlGetAttrib(node, "Name");
                 string users = XmlGetAttrib(node, "Users");
                 users = users.Replace(",", ";"); users = users.Replace(" ", ";");
                 users = users.Insert(0, ";"); users += ";"; users = users.ToLower();
-                if (users.IndexOf(user) >= 0) { grpus.Add(grup); }
+                if (users.IndexOf(user) >= 0) { groups.Add(group); }
             }
         }
-        return grpus;
+        return groups;
     }
 
     private static string __portelxml = "QProtel.config";
@@ -309,8 +309,8 @@ public class XmlHelper
                     {
                         if (password == __pass)
                         {
-                            List<string> grups = GetGroups(XmlHelper.XmlFindChild(users, "Groups"), __account);
-                            page.Session["QGrupNames"] = grups;
+                            List<string> groups = GetGroups(XmlHelper.XmlFindChild(users, "Groups"), __account);
+                            page.Session["QGrupNames"] = groups;
                             page.Session["QAccount"] = __account;
                             page.Session["QUserName"] = name;
                             return string.Empty;
