@@ -71,7 +71,7 @@ namespace IxmeVio.Net.Wcf
             DataTable dt=dataset.Tables[0];
             if (dt==null)
                 return null;
-            return new QTable1(this, sSQL, dt);
+            return new WcfQTable(this, sSQL, dt);
         }
 
         public void ExecuteNonQuery(string sSQL)
@@ -190,7 +190,7 @@ namespace IxmeVio.Net.Wcf
             return global::IxmeVio.Net.IData.QHelper.ConnToDataset(this);
         }
 
-        //QTable1.Update: 把修改写回服务端
+        //WcfQTable.Update: 把修改写回服务端
         public void DataTableUpdate(DataTable tb, string sql)
         {
             if (client == null)

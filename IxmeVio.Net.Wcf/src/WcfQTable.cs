@@ -4,10 +4,10 @@ namespace IxmeVio.Net.Wcf
 {
     [ComVisible(true)]
     [ProgId("IxmeVio.Net.Wcf.QTable")]
-    class QTable1 : global::IxmeVio.Net.Dataset.QTable
+    class WcfQTable : global::IxmeVio.Net.Dataset.QTable
     {
         private IxmeVio __qdb = null;
-        public QTable1(IxmeVio qdb, string sSQL, DataTable t) : base(sSQL, t)
+        public WcfQTable(IxmeVio qdb, string sSQL, DataTable t) : base(sSQL, t)
         {
             __qdb = qdb;
         }
