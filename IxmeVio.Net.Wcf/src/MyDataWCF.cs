@@ -22,13 +22,13 @@ namespace IxmeVio.Net.Wcf
 
         public static System.ServiceModel.Channels.Binding GetBind()
         {
-            System.ServiceModel.Channels.Binding wsHttpBind = new BasicHttpBinding();
-            ((BasicHttpBinding)wsHttpBind).MaxReceivedMessageSize = 2147483647L;
-            ((BasicHttpBinding)wsHttpBind).TransferMode = System.ServiceModel.TransferMode.Streamed;
+            BasicHttpBinding binding = new BasicHttpBinding();
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.TransferMode = System.ServiceModel.TransferMode.Streamed;
 
-            ((BasicHttpBinding)wsHttpBind).SendTimeout = new TimeSpan(0,10,0);//10分钟
-            ((BasicHttpBinding)wsHttpBind).ReceiveTimeout = new TimeSpan(0,10,0);//10分钟
-            return wsHttpBind;
+            binding.SendTimeout = new TimeSpan(0,10,0);//10分钟
+            binding.ReceiveTimeout = new TimeSpan(0,10,0);//10分钟
+            return binding;
         }
 
         public static bool OpenDataBase(Control parent)
