@@ -49,35 +49,35 @@ namespace IxmeVio.Net.Wcf
             {
                 // Splitting on ';' has no escaping, so a password containing ';' is cut short when
                 // read back.
-                string[] ss = value.Split(";".ToCharArray());
-                foreach (string s in ss)
+                string[] parts = value.Split(";".ToCharArray());
+                foreach (string part in parts)
                 {
                     // Keys not present leave their field unchanged.
-                    string[] ss2 = s.Split("=".ToCharArray(), 2);
-                    if (ss2[0].Trim() == "DotNetDBType")
+                    string[] keyValue = part.Split("=".ToCharArray(), 2);
+                    if (keyValue[0].Trim() == "DotNetDBType")
                     {
                         // A part with no '=' sets the field to empty.
-                        __type = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __type = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
-                    if (ss2[0].Trim() == "Data Source")
+                    if (keyValue[0].Trim() == "Data Source")
                     {
-                        __host = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __host = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
-                    if (ss2[0].Trim() == "Initial Catalog")
+                    if (keyValue[0].Trim() == "Initial Catalog")
                     {
-                        __db = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __db = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
-                    if (ss2[0].Trim() == "User ID")
+                    if (keyValue[0].Trim() == "User ID")
                     {
-                        __user = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __user = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
-                    if (ss2[0].Trim() == "Password")
+                    if (keyValue[0].Trim() == "Password")
                     {
-                        __pass = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __pass = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
-                    if (ss2[0].Trim() == "URL")
+                    if (keyValue[0].Trim() == "URL")
                     {
-                        __url = (ss2.Length >= 2) ? ss2[1] : string.Empty;
+                        __url = (keyValue.Length >= 2) ? keyValue[1] : string.Empty;
                     }
                 }
             }
