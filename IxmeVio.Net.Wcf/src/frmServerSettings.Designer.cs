@@ -15,57 +15,57 @@ namespace IxmeVio.Net.Wcf
 
         private void InitializeComponent()
         {
-            this.buttonX2 = new System.Windows.Forms.Button();
-            this.buttonX1 = new System.Windows.Forms.Button();
-            this.label5 = new System.Windows.Forms.Label();
-            this.textBox5 = new System.Windows.Forms.TextBox();
+            this.buttonExit = new System.Windows.Forms.Button();
+            this.buttonOK = new System.Windows.Forms.Button();
+            this.labelUrl = new System.Windows.Forms.Label();
+            this.textBoxUrl = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
-            // buttonX2
+            // buttonExit
             // 
-            this.buttonX2.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX2.Location = new System.Drawing.Point(261, 52);
-            this.buttonX2.Name = "buttonX2";
-            this.buttonX2.Size = new System.Drawing.Size(75, 23);
-            this.buttonX2.TabIndex = 5;
-            this.buttonX2.Text = "退出";
-            this.buttonX2.Click += new System.EventHandler(this.buttonX2_Click);
+            this.buttonExit.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonExit.Location = new System.Drawing.Point(261, 52);
+            this.buttonExit.Name = "buttonExit";
+            this.buttonExit.Size = new System.Drawing.Size(75, 23);
+            this.buttonExit.TabIndex = 5;
+            this.buttonExit.Text = "退出";
+            this.buttonExit.Click += new System.EventHandler(this.buttonExit_Click);
             // 
-            // buttonX1
+            // buttonOK
             // 
-            this.buttonX1.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX1.Location = new System.Drawing.Point(169, 52);
-            this.buttonX1.Name = "buttonX1";
-            this.buttonX1.Size = new System.Drawing.Size(75, 23);
-            this.buttonX1.TabIndex = 4;
-            this.buttonX1.Text = "确定";
-            this.buttonX1.Click += new System.EventHandler(this.buttonX1_Click);
+            this.buttonOK.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonOK.Location = new System.Drawing.Point(169, 52);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 4;
+            this.buttonOK.Text = "确定";
+            this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
             // 
-            // label5
+            // labelUrl
             // 
-            this.label5.AutoSize = true;
-            this.label5.Location = new System.Drawing.Point(5, 15);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(59, 12);
-            this.label5.TabIndex = 14;
-            this.label5.Text = "WCF地址：";
+            this.labelUrl.AutoSize = true;
+            this.labelUrl.Location = new System.Drawing.Point(5, 15);
+            this.labelUrl.Name = "labelUrl";
+            this.labelUrl.Size = new System.Drawing.Size(59, 12);
+            this.labelUrl.TabIndex = 14;
+            this.labelUrl.Text = "WCF地址：";
             // 
-            // textBox5
+            // textBoxUrl
             // 
-            this.textBox5.Location = new System.Drawing.Point(70, 12);
-            this.textBox5.Name = "textBox5";
-            this.textBox5.Size = new System.Drawing.Size(266, 21);
-            this.textBox5.TabIndex = 15;
+            this.textBoxUrl.Location = new System.Drawing.Point(70, 12);
+            this.textBoxUrl.Name = "textBoxUrl";
+            this.textBoxUrl.Size = new System.Drawing.Size(266, 21);
+            this.textBoxUrl.TabIndex = 15;
             // 
             // frmServerSettings
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(348, 88);
-            this.Controls.Add(this.textBox5);
-            this.Controls.Add(this.label5);
-            this.Controls.Add(this.buttonX2);
-            this.Controls.Add(this.buttonX1);
+            this.Controls.Add(this.textBoxUrl);
+            this.Controls.Add(this.labelUrl);
+            this.Controls.Add(this.buttonExit);
+            this.Controls.Add(this.buttonOK);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -79,9 +79,9 @@ namespace IxmeVio.Net.Wcf
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Button buttonX2;
-        private System.Windows.Forms.Button buttonX1;
-        private System.Windows.Forms.Label label5;
-        private System.Windows.Forms.TextBox textBox5;
+        private System.Windows.Forms.Button buttonExit;
+        private System.Windows.Forms.Button buttonOK;
+        private System.Windows.Forms.Label labelUrl;
+        private System.Windows.Forms.TextBox textBoxUrl;
     }
 }

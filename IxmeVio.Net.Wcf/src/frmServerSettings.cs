@@ -20,17 +20,17 @@ namespace IxmeVio.Net.Wcf
         private void frmServerSettings_Load(object sender, EventArgs e)
         {
             this.Text = __caption;
-            this.textBox5.Text = __conn;
+            this.textBoxUrl.Text = __conn;
         }
 
-        private void buttonX1_Click(object sender, EventArgs e)
+        private void buttonOK_Click(object sender, EventArgs e)
         {
             this.DialogResult = DialogResult.OK;
-            __conn = this.textBox5.Text;
+            __conn = this.textBoxUrl.Text;
             this.Close();
         }
 
-        private void buttonX2_Click(object sender, EventArgs e)
+        private void buttonExit_Click(object sender, EventArgs e)
         {
             this.Close();
         }
