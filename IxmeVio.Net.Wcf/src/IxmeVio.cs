@@ -27,7 +27,7 @@ namespace IxmeVio.Net.Wcf
         List<string> __tables = new List<string>();
         string __conn = "http://localhost:8088/IxmeVio.svc/IxmeVioWCF";
 
-        #region IQData.IQConnection 成员
+        #region IData.IQConnection 成员
 
         public void Close()
         {
