@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace BackEnd.Tests.Wcf
 {
-    // The WCF server host (006_IxmeVioNetWcf/Host) started as a program on DISPLAY with a
+    // The WCF server host (IxmeVio.Net.Wcf/Host) started as a program on DISPLAY with a
     // pre-filled wcf4qreport.ini whose database dialog is answered with 确定 (xdotool); it serves
     // the SQL Server stand-in (SQL_PORT) and is stopped by its process id.
     public class WcfServer : IDisposable
