@@ -27,7 +27,7 @@ namespace IxmeVio.Net.Wcf
         List<string> __tables = new List<string>();
         string __conn = "http://localhost:8088/IxmeVio.svc/IxmeVioWCF";
 
-        #region IQData.IQConnection 成员
+        #region IData.IQConnection 成员
 
         public void Close()
         {
@@ -71,7 +71,7 @@ namespace IxmeVio.Net.Wcf
             DataTable dt=dataset.Tables[0];
             if (dt==null)
                 return null;
-            return new QTable1(this, sSQL, dt);
+            return new WcfQTable(this, sSQL, dt);
         }
 
         public void ExecuteNonQuery(string sSQL)
@@ -190,7 +190,7 @@ namespace IxmeVio.Net.Wcf
             return global::IxmeVio.Net.IData.QHelper.ConnToDataset(this);
         }
 
-        //QTable1.Update: 把修改写回服务端
+        //WcfQTable.Update: 把修改写回服务端
         public void DataTableUpdate(DataTable tb, string sql)
         {
             if (client == null)
