@@ -14,11 +14,11 @@ namespace IxmeVio.Net.WebInput
 
 			if(stateargs!=null)
 			{
-				foreach(string key1 in stateargs.Split('&'))
+				foreach(string pair in stateargs.Split('&'))
 				{
-					string[] key3=key1.Split('=');
-					if(key3.Length==2)
-						stateArgs[HttpContext.Current.Server.UrlDecode(key3[0])]=HttpContext.Current.Server.UrlDecode(key3[1]);
+					string[] parts=pair.Split('=');
+					if(parts.Length==2)
+						stateArgs[HttpContext.Current.Server.UrlDecode(parts[0])]=HttpContext.Current.Server.UrlDecode(parts[1]);
 				}
 			}
 
