@@ -58,7 +58,7 @@ namespace IxmeVio.Net.WebInput
 			MyControl.DateSelectUrl=MyControl.BuildRequestUrl("datetime");
 			MyControl.FileUploadUrl=MyControl.BuildRequestUrl("upload");
 
-			string e1=null;
+			string error=null;
 			try
 			{
 				MyControl.GetHelper().RecordSelect("1=2",false);
@@ -67,18 +67,18 @@ namespace IxmeVio.Net.WebInput
 			}
 			catch(Exception ex)
 			{
-				e1=ex.Message;
+				error=ex.Message;
 			}
 
-			string s1=MyControl.GetHelper().GenerateAllInternalScript();
-			s1+=MyControl.GetHelper().GenerateInputHtml();
+			string html=MyControl.GetHelper().GenerateAllInternalScript();
+			html+=MyControl.GetHelper().GenerateInputHtml();
 
-            LiteralControl lit1 =new LiteralControl(s1);
+            LiteralControl lit1 =new LiteralControl(html);
 			cell.Controls.Add(lit1);
 			#endregion
 
-			if(e1==null) e1=StateArgs["ADD_ERROR"];
-			if(e1!=null)//表示是返回的编辑信息或准备记录时的错误
+			if(error==null) error=StateArgs["ADD_ERROR"];
+			if(error!=null)//表示是返回的编辑信息或准备记录时的错误
 			{
 				row=new TableRow();
 				cell=new TableCell();
@@ -86,10 +86,10 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Red;
-				cell.Text=HttpUtility.HtmlEncode(e1);
+				cell.Text=HttpUtility.HtmlEncode(error);
 			}
-			string e2=StateArgs["ADD_TIP"];
-			if(e2!=null)//表示是返回的编辑信息
+			string tip=StateArgs["ADD_TIP"];
+			if(tip!=null)//表示是返回的编辑信息
 			{
 				row=new TableRow();
 				cell=new TableCell();
@@ -97,7 +97,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Blue;
-				cell.Text=HttpUtility.HtmlEncode(e2);
+				cell.Text=HttpUtility.HtmlEncode(tip);
 			}
 
 			MyControl.Controls.Add(table1);

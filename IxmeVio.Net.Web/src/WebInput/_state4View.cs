@@ -45,14 +45,14 @@ namespace IxmeVio.Net.WebInput
 			table1.Rows.Add(row);
 
 			#region 放上录入界面
-			string e1=null;
+			string error=null;
 
 			foreach(string s in StateArgs.AllKeys)
 			{
 				if(s!="MODIFY_ERROR")
 					MyControl.GetHelper().FieldInitSetVal(s,StateArgs[s]);
 				else
-					e1=StateArgs[s];
+					error=StateArgs[s];
 			}
 
 			try
@@ -61,17 +61,17 @@ namespace IxmeVio.Net.WebInput
 			}
 			catch(Exception ex)
 			{
-				e1=ex.Message;
+				error=ex.Message;
 			}
 
-			string s1=MyControl.GetHelper().GenerateAllInternalScript();
-			s1+=MyControl.GetHelper().GenerateInputHtml();
+			string html=MyControl.GetHelper().GenerateAllInternalScript();
+			html+=MyControl.GetHelper().GenerateInputHtml();
 
-			LiteralControl lit1=new LiteralControl(s1);
+			LiteralControl lit1=new LiteralControl(html);
 			cell.Controls.Add(lit1);
 			#endregion
 
-			if(e1!=null)//表示是返回的编辑信息
+			if(error!=null)//表示是返回的编辑信息
 			{
 				row=new TableRow();
 				cell=new TableCell();
@@ -79,7 +79,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Red;
-				cell.Text=ContentEncoder.HtmlEncode(e1);
+				cell.Text=ContentEncoder.HtmlEncode(error);
 			}
 
 			MyControl.Controls.Add(table1);
