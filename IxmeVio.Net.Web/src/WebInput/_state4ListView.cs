@@ -127,12 +127,12 @@ namespace IxmeVio.Net.WebInput
 			List<string> captions=new List<string>();
 
 
-			QWebHelper _this=MyControl.GetHelper();
-			IxmeVio.Net.InputLib.InputLib inputLib=_this.InputLib;
+			QWebHelper helper=MyControl.GetHelper();
+			IxmeVio.Net.InputLib.InputLib inputLib=helper.InputLib;
 
 			if(inputLib==null)return;
 
-			foreach(ShowField shfld in _this.ShowFields)
+			foreach(ShowField shfld in helper.ShowFields)
 			{
 				// A caption already used is skipped; names keeps the field names for the key columns.
 				if(captions.Contains(shfld.CaptionText))
@@ -155,10 +155,10 @@ namespace IxmeVio.Net.WebInput
 			}
 
 			//bind up the datakey field
-			foreach(string fldName in _this.KeyFieldNames)
+			foreach(string fldName in helper.KeyFieldNames)
 			{
 				RealField rfield;
-				rfield=_this.FindRealField(fldName);
+				rfield=helper.FindRealField(fldName);
 				if(rfield==null)continue;
 				if(names.Contains(rfield.FieldName))continue;
 				BoundColumn bfld=new BoundColumn();
@@ -268,21 +268,21 @@ namespace IxmeVio.Net.WebInput
 					tb.Columns.Add(shfldName,ftype);
 				}
 			}
-			string[] row2;
-			row2 = new string[tb.Columns.Count ];
-			int LEN=row2.Length ;
+			string[] columnNames;
+			columnNames = new string[tb.Columns.Count ];
+			int LEN=columnNames.Length ;
 			// No columns means no data; ShowData then builds its view from null.
 			if(LEN==0)return null;
 			for(int i=0;i<LEN;++i)
 			{
-				row2[i] = tb.Columns[i].ColumnName ;
+				columnNames[i] = tb.Columns[i].ColumnName ;
 			}
 			int rt=0;
 			//for bile index ,one thousand must be max record count;
 			for(;!rds.EOF && rt < maxCount ; ++rt)
 			{
 				DataRow dr=tb.NewRow();
-				foreach(string cName in row2)
+				foreach(string cName in columnNames)
 				{
 					Type colType=WebHelper.FieldsType(cName);
 					if(colType.IsArray )
@@ -587,20 +587,20 @@ namespace IxmeVio.Net.WebInput
 				cell.ToolTip="";
 				DataView dv=(DataView)dataGrid.DataSource;
 				DataRowView view=dv[e.Item.DataSetIndex];
-				string rdx=MyControl.GetHelper().FormatValue(fldName,view[fldName]);
+				string formatted=MyControl.GetHelper().FormatValue(fldName,view[fldName]);
 
 				// Values trim only when they exceed the width by two or more characters; with
 				// width 10, an 11-character value shows whole and a 12-character one shows 10
 				// characters plus "...". An uploaded file's link, its text cut so by the upload
 				// popup, shows whole.
-				if(rdx.Length > MyControl.MaxFieldWidth + 1 && !rdx.StartsWith("<a "))
+				if(formatted.Length > MyControl.MaxFieldWidth + 1 && !formatted.StartsWith("<a "))
 				{
-					cell.Text = rdx.Substring(0,MyControl.MaxFieldWidth)+"...";
-					cell.ToolTip = rdx;
+					cell.Text = formatted.Substring(0,MyControl.MaxFieldWidth)+"...";
+					cell.ToolTip = formatted;
 				}
 				else
 				{
-					cell.Text=rdx;
+					cell.Text=formatted;
 				}
 			}//for()
 			//set header arg
