@@ -246,7 +246,7 @@ namespace IxmeVio.Net.WebInput
 			res+=GenerateStrCheckScript();
 			res+=GenerateFileUploadScript();
 			res+=GenerateDateSelectScript();
-			res+=GeneratorDateCheckScript();
+			res+=GenerateDateCheckScript();
 			return res;
 		}
 		private string GenerateDateSelectScript()
@@ -304,7 +304,7 @@ namespace IxmeVio.Net.WebInput
 		}
 		
 		
-		private string GeneratorDateCheckScript()
+		private string GenerateDateCheckScript()
 		{
 			// Accepts only yyyy-MM-dd with 1- or 2-digit month and day, with surrounding spaces
 			// allowed. An empty value passes.
