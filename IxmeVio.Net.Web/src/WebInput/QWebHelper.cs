@@ -130,7 +130,6 @@ namespace IxmeVio.Net.WebInput
 			{
 				string fieldname=efd.FieldName;
 				int width=efd.WidthInPix;
-				RealField rf=efd as RealField;
 				FieldDisplay fdisp=FieldDisplay.Create(fieldname,this);
 				FieldDisplays[fieldname]=fdisp;
 				fdisp.BuildDisplayControl(width);
