@@ -178,14 +178,14 @@ namespace IxmeVio.Net.WebInput
 			return hidden;
 		}
 
-		protected static HtmlImage CreateImage(string url,string title,string nShowType,string id)
+		protected static HtmlImage CreateImage(string url,string title,string showType,string id)
 		{
 			HtmlImage image=new HtmlImage();
 			image.Src=url;
 			image.Border=0;
 			image.Attributes.Add("title",title);
 			image.Style.Add("cursor","hand");
-			if(nShowType.IndexOf("file")>=0 || nShowType.IndexOf("upload")>=0) image.Attributes.Add("onclick","javascript:selectDoc('"+id+"')");
+			if(showType.IndexOf("file")>=0 || showType.IndexOf("upload")>=0) image.Attributes.Add("onclick","javascript:selectDoc('"+id+"')");
 			else image.Attributes.Add("onclick","javascript:selectTime('"+id+"')");
 			return image;
 		}
@@ -201,7 +201,7 @@ namespace IxmeVio.Net.WebInput
 			for(int i=0;i<count;i++)
 			{
 				IxmeVio.Net.InputLib.DicItem item=vals[i];
-				string showval=item.Key;
+				string key=item.Key;
 				if(useClassValue)
 				{
 					sel.Items.Add(new ListItem(item.Value,item.Value));
@@ -213,8 +213,8 @@ namespace IxmeVio.Net.WebInput
 				}
 				else
 				{
-					sel.Items.Add(new ListItem(item.Value,showval));
-					if(val==showval) 
+					sel.Items.Add(new ListItem(item.Value,key));
+					if(val==key) 
 					{
 						sel.SelectedIndex=sel.Items.Count-1;
 						selected=true;
@@ -265,7 +265,7 @@ namespace IxmeVio.Net.WebInput
 			for(int i=0;i<count;i++)
 			{
 				IxmeVio.Net.InputLib.DicItem item=vals[i];
-				string showval=item.Key;
+				string key=item.Key;
 				string nid=id+"_"+i.ToString();
 				if(i%cols==0)
 				{
@@ -286,7 +286,7 @@ namespace IxmeVio.Net.WebInput
 				}
 				else
 				{
-					if(val.IndexOf(showval+";")>=0) chk.Checked=true;
+					if(val.IndexOf(key+";")>=0) chk.Checked=true;
 					else chk.Checked=false;
 				}
 				cell.Controls.Add(new LiteralControl(item.Value));
