@@ -336,7 +336,6 @@ namespace IxmeVio.Net.WebInput
 		
 		protected override void BuildInputCell(HtmlTableCell cell, int width)
 		{
-			string nn=FieldName;
 			bool readOnly=false;
 			IxmeVio.Net.InputLib.EditField editField=InputInfo.FindEditField(FieldName);
 			int height=0;
@@ -346,10 +345,10 @@ namespace IxmeVio.Net.WebInput
 				readOnly=editField.IsReadOnly;
 			}
 			int maxlen=10;
-			IxmeVio.Net.IData.IQField ff=InputInfo.FindQReportFieldByName(nn);
+			IxmeVio.Net.IData.IQField ff=InputInfo.FindQReportFieldByName(FieldName);
 			if(ff!=null) maxlen=ff.Length;
-			cell.Controls.Add(CreateTextArea(nn,GetFieldValue(),readOnly,height,maxlen,width));
-			cell.Controls.Add(CreateHidden(nn+"_old",GetFieldValue()));
+			cell.Controls.Add(CreateTextArea(FieldName,GetFieldValue(),readOnly,height,maxlen,width));
+			cell.Controls.Add(CreateHidden(FieldName+"_old",GetFieldValue()));
 		}
 	}
 	internal sealed class DateTimeFieldDisplay : FieldDisplay
