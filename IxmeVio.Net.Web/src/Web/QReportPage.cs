@@ -244,7 +244,7 @@ namespace IxmeVio.Net.Web
                 this.Response.End();
                 return;
             }
-            if (!exp.ExportToHtmlFile((string)null)) return;
+            if (!exp.ExportToHtmlFile(null)) return;
 
             int th = exp.GetTotalLine(enumQPartPosition.enumQPosBody);
             int th0 = exp.GetTotalLine(enumQPartPosition.enumQPosTitle);
