@@ -77,7 +77,7 @@ public class DataOperateOleDb : IDataOperate
                 cnn.Open();
             }
             ArrayList array = new ArrayList();	// 数据表集合
-            DataTable dt = new DataTable();
+            DataTable dt;
             // Tables are listed first, then views with a "(View)" suffix, so callers have to strip
             // that suffix before using a view name.
             try

@@ -83,16 +83,13 @@ namespace IxmeVio.Net.Dataset
             //获取数据库的表
             string mySql = "select table_name from user_tables";
             DataTable dt;
-            DataRow dr;
             // Any failure here is swallowed, so a failed table query still lets the views be
             // listed.
             try
             {
-                dt = new DataTable();
                 dt = ExeReturnDataTable(mySql);
-                foreach (DataRow _currentRow in dt.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
-                    dr = (DataRow)_currentRow;
                     array.Add(dr[0].ToString());
                 }
             }
@@ -108,11 +105,9 @@ namespace IxmeVio.Net.Dataset
             // list.
             try
             {
-                dt = new DataTable();
                 dt = ExeReturnDataTable(mySql);
-                foreach (DataRow _currentRow in dt.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
-                    dr = (DataRow)_currentRow;
                     array.Add(dr[0].ToString());
                 }
             }

@@ -29,7 +29,6 @@ namespace IxmeVio.Net.Dataset
         public int ExecuteNonQuery(string strSql)
         {
 
-            string strReturn = null;
             DbConnection cnn = this.__cnn;
             if (cnn == null)
             {
@@ -84,8 +83,7 @@ namespace IxmeVio.Net.Dataset
                 DbCommand myCmd = this.NewDbCommand();
                 myCmd.Connection = cnn;
                 myCmd.CommandText = strSql;
-                DbDataReader myDataReader = null;
-                myDataReader = myCmd.ExecuteReader();
+                DbDataReader myDataReader = myCmd.ExecuteReader();
                 DataTable dt1 = myDataSet.Tables.Add("MyTable");
                 int v = myDataReader.FieldCount;
                 DataTable schema = myDataReader.GetSchemaTable();

@@ -52,7 +52,6 @@ namespace IxmeVio.Net.Dataset
         /// </summary>
         public void ReadFromXML(String xml)
         {
-            m_dts = null;
             m_dts = new DataSet();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Prohibit;

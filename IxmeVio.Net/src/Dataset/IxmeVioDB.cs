@@ -282,8 +282,7 @@ namespace IxmeVio.Net.Dataset
             // The dialog edits a copy of the settings, which are written back only when the user
             // confirms with OK.
             dlg.__conn.CloneFrom(__conn);
-            Control ctl = null;
-            ctl = Control.FromHandle((IntPtr)hWnd);
+            Control ctl = Control.FromHandle((IntPtr)hWnd);
             // With no control for the handle, the dialog has no owner. It is shown in the taskbar
             // and kept on top so it stays reachable.
             if (ctl == null)

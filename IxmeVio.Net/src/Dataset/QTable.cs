@@ -118,7 +118,7 @@ namespace IxmeVio.Net.Dataset
 
                 // The index is stored boxed as an int, so GetFieldIndex can unbox it directly with
                 // an int cast.
-                mapfields[fieldname.ToLower()] = (object)index;
+                mapfields[fieldname.ToLower()] = index;
 
                 index++;
             }
@@ -274,8 +274,7 @@ namespace IxmeVio.Net.Dataset
             {
                 if (__datatable == null) return null;
 
-                QFields rf = new QFields(this);
-                return rf;
+                return new QFields(this);
             }
         }
 
@@ -601,7 +600,7 @@ namespace IxmeVio.Net.Dataset
             // The writer is flushed before WriteXml so the opening tag and field list come first
             // in the stream. The writer is not disposed, since that would close the returned
             // stream.
-            StreamWriter writer = new StreamWriter((Stream)ms);
+            StreamWriter writer = new StreamWriter(ms);
             writer.WriteLine("<Recordset>");
             writer.WriteLine(doc.InnerXml);
             writer.Flush();
@@ -615,7 +614,7 @@ namespace IxmeVio.Net.Dataset
                 curParent.Tables.Remove(t);
             }
             curSet.Tables.Add(t);
-            curSet.WriteXml((Stream)ms);
+            curSet.WriteXml(ms);
             curSet.Tables.Remove(t);
             for (int i = 0; i < t.Columns.Count; i++) t.Columns[i].ColumnName = fieldnames[i];
 

@@ -117,8 +117,7 @@ namespace IxmeVio.Net.List {
         public IQFields Fields {
             get {
                 if (Items == null) return null;
-                QFields d = new QFields(this);
-                return d;
+                return new QFields(this);
             }
         }
 

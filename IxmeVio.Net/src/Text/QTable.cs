@@ -171,8 +171,7 @@ namespace IxmeVio.Net.Text
         {
             get
             {
-                QFields rf = new QFields(this);
-                return rf;
+                return new QFields(this);
             }
         }
 
