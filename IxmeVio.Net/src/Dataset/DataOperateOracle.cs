@@ -15,17 +15,17 @@ namespace IxmeVio.Net.Dataset
     public class DataOperateOracle : IDataOperate
     {
         //初始化连接参数
-        public DataOperateOracle(string strDataSouce, string strUID, string strPwd)
+        public DataOperateOracle(string strDataSource, string strUID, string strPwd)
         {
             // The credentials are concatenated unescaped, so a value containing ';' or '=' changes
             // the meaning of the connection string.
-            ConnString = "Data Source=" + strDataSouce + ";User Id=" + strUID + ";Password=" + strPwd + ";Integrated Security=no;";
+            ConnString = "Data Source=" + strDataSource + ";User Id=" + strUID + ";Password=" + strPwd + ";Integrated Security=no;";
         }
         //初始化连接参数
-        public DataOperateOracle(string strDataSouce)
+        public DataOperateOracle(string strDataSource)
         {
             // Uses OS authentication, so no user ID or password is sent.
-            ConnString = "Data Source=" + strDataSouce + ";Integrated Security=yes;";
+            ConnString = "Data Source=" + strDataSource + ";Integrated Security=yes;";
         }
         /// <summary>
         /// ConnString stays unset here and must be assigned before NewConnection is called.

@@ -542,7 +542,7 @@ namespace IxmeVio.Net.Dataset
         /// Side effect: every column is renamed to "_0", "_1", and so on after its real name is
         /// written out; WriteToMemoryStream gives the names back after the write.
         /// </summary>
-        private XmlDocument WriteDateFieldsToXML()
+        private XmlDocument WriteFieldsToXML()
         {
             DataTable t = __datatable;
 
@@ -595,7 +595,7 @@ namespace IxmeVio.Net.Dataset
             t.TableName = "R";
 
             MemoryStream ms = new MemoryStream();
-            XmlDocument doc = WriteDateFieldsToXML();
+            XmlDocument doc = WriteFieldsToXML();
 
             // The writer is flushed before WriteXml so the opening tag and field list come first
             // in the stream. The writer is not disposed, since that would close the returned

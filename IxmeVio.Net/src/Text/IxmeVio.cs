@@ -26,7 +26,7 @@ namespace IxmeVio.Net.Text {
             m_split = split;
         }
 
-        #region ICConnection 成员
+        #region IQConnection 成员
 
         public void Close() {
         }
@@ -142,7 +142,7 @@ namespace IxmeVio.Net.Text {
 
         #endregion
 
-        #region ICConnection 成员
+        #region IQConnection 成员
 
 
         public System.Data.DataSet ToDataSet() {

@@ -16,7 +16,7 @@ namespace IxmeVio.Net.Text
         {
             m_rs = rs;
         }
-        #region IFields 成员
+        #region IQFields 成员
 
         public int Count
         {
