@@ -38,26 +38,25 @@ namespace IxmeVio.Net.Dataset
 			}
 			set
 			{
-				string connstr=value;
 				// Parts are matched by substring, so "Data Source" inside another key would also
 				// match. A value containing '=' or ';' is cut at that character.
-				string[] tempSS=connstr.Split(';');
-				string[] tempSSS;
-				foreach(string tempS in tempSS)
+				string[] parts=value.Split(';');
+				string[] keyValue;
+				foreach(string part in parts)
 				{
-					tempSSS=tempS.Split('=');
+					keyValue=part.Split('=');
 					// A key that is absent leaves its previous value in place. A key without '='
 					// sets its value to empty.
-					if(tempS.IndexOf("DotNetDBType")>=0)
-						__type=tempSSS.Length>=2?tempSSS[1]:string.Empty;
-					if(tempS.IndexOf("Data Source")>=0)
-						__host=tempSSS.Length>=2?tempSSS[1]:string.Empty;
-					if(tempS.IndexOf("Initial Catalog")>=0)
-						__db=tempSSS.Length>=2?tempSSS[1]:string.Empty;
-					if(tempS.IndexOf("User ID")>=0)
-						__user=tempSSS.Length>=2?tempSSS[1]:string.Empty;
-					if(tempS.IndexOf("Password")>=0)
-						__pass=tempSSS.Length>=2?tempSSS[1]:string.Empty;
+					if(part.IndexOf("DotNetDBType")>=0)
+						__type=keyValue.Length>=2?keyValue[1]:string.Empty;
+					if(part.IndexOf("Data Source")>=0)
+						__host=keyValue.Length>=2?keyValue[1]:string.Empty;
+					if(part.IndexOf("Initial Catalog")>=0)
+						__db=keyValue.Length>=2?keyValue[1]:string.Empty;
+					if(part.IndexOf("User ID")>=0)
+						__user=keyValue.Length>=2?keyValue[1]:string.Empty;
+					if(part.IndexOf("Password")>=0)
+						__pass=keyValue.Length>=2?keyValue[1]:string.Empty;
 				}
 			}
 		}

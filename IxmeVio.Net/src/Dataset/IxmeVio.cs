@@ -18,7 +18,7 @@ namespace IxmeVio.Net.Dataset
             SetDataSet(dts);
         }
 
-        private string m_xml;
+        private string m_file;
         private DataSet m_dts = null;
 
 
@@ -33,7 +33,7 @@ namespace IxmeVio.Net.Dataset
         public void SetDataSet(DataSet dts)
         {
             m_dts = dts;
-            m_xml = string.Empty;
+            m_file = string.Empty;
         }
         /// <summary>
         /// Clears ConnStr because the data comes from the list, not from a file.
@@ -48,20 +48,20 @@ namespace IxmeVio.Net.Dataset
             }
         }
         /// <summary>
-        /// xml is a path or URI for XmlReader.Create, not XML text. DTDs are rejected.
+        /// file is a path or URI for XmlReader.Create, not XML text. DTDs are rejected.
         /// </summary>
-        public void ReadFromXML(String xml)
+        public void ReadFromXML(String file)
         {
             m_dts = new DataSet();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Prohibit;
-            using (XmlReader reader = XmlReader.Create(xml, settings))
+            using (XmlReader reader = XmlReader.Create(file, settings))
             {
                 m_dts.ReadXml(reader);
             }
             // ConnStr is updated only after a successful read. If the read fails, m_dts stays a
             // new, empty DataSet.
-            m_xml = xml;
+            m_file = file;
         }
 
         public void Close()
@@ -72,12 +72,12 @@ namespace IxmeVio.Net.Dataset
         {
             set
             {
-                m_xml = value;
+                m_file = value;
             }
 
             get
             {
-                return m_xml;
+                return m_file;
             }
         }
 
@@ -224,7 +224,7 @@ namespace IxmeVio.Net.Dataset
         }
         public void Open()
         {
-            ReadFromXML(m_xml);
+            ReadFromXML(m_file);
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace IxmeVio.Net.Dataset
         public bool PopupDlg(int hWnd)
         {
             System.Windows.Forms.OpenFileDialog fd = new OpenFileDialog();
-            fd.FileName = this.m_xml;
+            fd.FileName = this.m_file;
             fd.Filter = "DataSet导出的XML文件(*.xml)|*.xml|所有文件(*.*)|*.*";
             Control c = null;
             if (hWnd != 0)

@@ -13,11 +13,11 @@ namespace IxmeVio.Net.Dataset
         {
             
         }
-        private IList m_Value;
+        private IList m_List;
 
         public void SetListData(IList value)
         {
-            m_Value = value;
+            m_List = value;
             m_Type = null;
             m_DataSet = null;
         }
@@ -27,7 +27,7 @@ namespace IxmeVio.Net.Dataset
         /// </summary>
         public DataSet GetDataSet()
         {
-            if (m_Value == null)
+            if (m_List == null)
             {
                 return null;
             } 
@@ -48,11 +48,11 @@ namespace IxmeVio.Net.Dataset
             if (dataTable != null)
             {
                 
-                if (m_Value != null)
+                if (m_List != null)
                 {
                     
 
-                    foreach (object obj in m_Value)
+                    foreach (object obj in m_List)
                     {
                         DataRow dataRow = dataTable.NewRow();
                         
@@ -86,9 +86,9 @@ namespace IxmeVio.Net.Dataset
 
         public void Dispose()
         {
-            if (m_Value != null)
+            if (m_List != null)
             {
-                m_Value = null;
+                m_List = null;
             }
             if (m_Type != null)
             {
@@ -113,7 +113,7 @@ namespace IxmeVio.Net.Dataset
         /// </summary>
         private bool InitType()
         {
-            foreach (object obj in m_Value)
+            foreach (object obj in m_List)
             {
                 if (m_Type == null)
                 {
@@ -227,29 +227,29 @@ namespace IxmeVio.Net.Dataset
             return false;
         }
 
-        private DataColumn CreateDataColumn(PropertyInfo value)
+        private DataColumn CreateDataColumn(PropertyInfo property)
         {
             // Only properties whose type comes from the core library (int, string, DateTime and
             // the like) become columns. Properties of custom types and indexers are skipped.
-            if (!value.PropertyType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase) || value.GetIndexParameters().Length > 0)
+            if (!property.PropertyType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase) || property.GetIndexParameters().Length > 0)
             {
                 return null;
             }
             
-                DataColumn dataColumn = new DataColumn(value.Name, value.PropertyType);
+                DataColumn dataColumn = new DataColumn(property.Name, property.PropertyType);
                 return dataColumn;
            
          }
-        private DataColumn CreateDataColumn(FieldInfo value)
+        private DataColumn CreateDataColumn(FieldInfo field)
         {
             // As with properties, only fields whose type comes from the core library become columns.
-            if (!value.FieldType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase))
+            if (!field.FieldType.Module.ScopeName.Equals(typeof(object).Module.ScopeName, StringComparison.InvariantCultureIgnoreCase))
             {
                 return null;
 
             }
 
-            DataColumn dataColumn = new DataColumn(value.Name, value.FieldType);
+            DataColumn dataColumn = new DataColumn(field.Name, field.FieldType);
             return dataColumn;
             
 
