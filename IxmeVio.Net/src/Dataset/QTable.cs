@@ -138,18 +138,18 @@ namespace IxmeVio.Net.Dataset
             // BaseColumnName. A row with an empty ColumnName is skipped.
             DataTable t = set.Tables["SchemaTable"];
             if (t == null) return;
-            string tempS;
+            string fieldname;
             foreach (DataRow row in t.Rows)
             {
-                tempS = System.Convert.ToString(row["ColumnName"]);
-                if (string.IsNullOrEmpty(tempS)) continue;
-                tempS = tempS.ToLower();
+                fieldname = System.Convert.ToString(row["ColumnName"]);
+                if (string.IsNullOrEmpty(fieldname)) continue;
+                fieldname = fieldname.ToLower();
                 if (System.Convert.ToBoolean(row["IsKey"]))
                 {
-                    mapkeyfields[tempS] = true;
+                    mapkeyfields[fieldname] = true;
                 }
-                mapbasictablename[tempS] = System.Convert.ToString(row["BaseTableName"]);
-                mapbasecolumnname[tempS] = System.Convert.ToString(row["BaseColumnName"]);
+                mapbasictablename[fieldname] = System.Convert.ToString(row["BaseTableName"]);
+                mapbasecolumnname[fieldname] = System.Convert.ToString(row["BaseColumnName"]);
             }
         }
 
@@ -496,8 +496,8 @@ namespace IxmeVio.Net.Dataset
 
             if (!(nIndex < fieldnames.Count)) return false;
 
-            string tempS = fieldnames[nIndex].ToLower();
-            object o = mapkeyfields[tempS];
+            string fieldname = fieldnames[nIndex].ToLower();
+            object o = mapkeyfields[fieldname];
             return !(o == null);
         }
 

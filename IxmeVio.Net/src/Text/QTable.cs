@@ -37,9 +37,9 @@ namespace IxmeVio.Net.Text
             if (!File.Exists(file))
             {
                 string[] slines = file.Split("\r\n".ToCharArray());
-                foreach (string tempLine in slines)
+                foreach (string line in slines)
                 {
-                    AddLine(tempLine);
+                    AddLine(line);
                 }
             }
             else
@@ -133,10 +133,10 @@ namespace IxmeVio.Net.Text
 
             if (!(nIndex < fieldnames.Count)) return null;
 
-            string tempS = rows[nCurrentLineNo];
+            string line = rows[nCurrentLineNo];
             // Data lines keep empty fields, so a short line returns null for the missing trailing
             // fields.
-            string[] sfields = tempS.Split(this.m_split);
+            string[] sfields = line.Split(this.m_split);
             
             if (!(nIndex < sfields.Length)) return null;
             
