@@ -9,7 +9,7 @@ namespace IxmeVio.Net.IData
     /// the component that implements it.
     /// </summary>
     [ComImport, Guid("23EBA628-12D8-4E38-8B3D-3C9C17DE78A5")]
-    [TypeLibType(4160)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IQConnection
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace IxmeVio.Net.IData
     /// COM interface for one field of a record. The Guid and DispIds must match the implementing
     /// component.
     /// </summary>
-    [ComImport, TypeLibType(4160)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     [Guid("55F713E5-98A5-4EBD-831A-72D4877B6B8C")]
     public interface IQField
     {
