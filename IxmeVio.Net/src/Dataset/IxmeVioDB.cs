@@ -355,30 +355,30 @@ namespace IxmeVio.Net.Dataset
             // result.
             QTable tb = (QTable)Execute(sql);
             if (tb == null) return false;
-            MemoryStream lst = tb.WriteToMemoryStream();
-            ZOutputStream s2 = new ZOutputStream(stream, -1);
-            long sz = lst.Length;
+            MemoryStream ms = tb.WriteToMemoryStream();
+            ZOutputStream zout = new ZOutputStream(stream, -1);
+            long sz = ms.Length;
             // Rewinds so the copy starts from the first serialized byte.
-            lst.Seek(0, SeekOrigin.Begin);
+            ms.Seek(0, SeekOrigin.Begin);
 
             // Writes the serialized table length ahead of the data, low byte first, keeping only
             // the low 32 bits. For example, 70000 (0x11170) is written as 0x70, 0x11, 0x01, 0x00.
-            s2.WriteByteDirect((byte)(sz & 0xff));
-            s2.WriteByteDirect((byte)((sz >> 8) & 0xff));
-            s2.WriteByteDirect((byte)((sz >> 16) & 0xff));
-            s2.WriteByteDirect((byte)((sz >> 24) & 0xff));
+            zout.WriteByteDirect((byte)(sz & 0xff));
+            zout.WriteByteDirect((byte)((sz >> 8) & 0xff));
+            zout.WriteByteDirect((byte)((sz >> 16) & 0xff));
+            zout.WriteByteDirect((byte)((sz >> 24) & 0xff));
             try
             {
-                CopyStream(lst, s2);
+                CopyStream(ms, zout);
             }
             finally
             {
                 // The compressor and the memory stream are closed even when copying throws. The
                 // exception still propagates, so false is returned only for an empty query or a
                 // null result.
-                s2.Flush();
-                s2.Close();
-                lst.Close();
+                zout.Flush();
+                zout.Close();
+                ms.Close();
             }
             return true;
         }
