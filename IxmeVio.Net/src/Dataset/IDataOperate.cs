@@ -186,7 +186,7 @@ namespace IxmeVio.Net.Dataset
                 cnn = this.NewConnection();
                 cnn.Open();
             }
-            string v = string.Empty;
+            string strReturn = string.Empty;
             try
             {
                 DbDataAdapter da = this.NewDbDataAdapter(sql, cnn);
@@ -195,16 +195,16 @@ namespace IxmeVio.Net.Dataset
             }
             catch (Exception e)
             {
-                v = e.Message;
+                strReturn = e.Message;
             }
             if (this.__cnn == null)
             {
                 cnn.Close();
                 cnn.Dispose();
             }
-            if (!string.IsNullOrEmpty(v))
+            if (!string.IsNullOrEmpty(strReturn))
             {
-                throw new Exception(v);
+                throw new Exception(strReturn);
             }
             return true;
         }
