@@ -55,7 +55,7 @@ namespace IxmeVio.Net.Text {
                 m_split = new char[] { ',', ';', '\t' };
 
                 if (value == null) return;
-                string s = value.ToString();
+                string s = value;
                 if (string.IsNullOrEmpty(s)) return;
 
                 //File=..\util\abc.txt;Split=,|;|\t
