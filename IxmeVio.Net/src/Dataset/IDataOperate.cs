@@ -29,7 +29,6 @@ namespace IxmeVio.Net.Dataset
         public int ExecuteNonQuery(string strSql)
         {
 
-            string strReturn = null;
             DbConnection cnn = this.__cnn;
             if (cnn == null)
             {
@@ -84,8 +83,7 @@ namespace IxmeVio.Net.Dataset
                 DbCommand myCmd = this.NewDbCommand();
                 myCmd.Connection = cnn;
                 myCmd.CommandText = strSql;
-                DbDataReader myDataReader = null;
-                myDataReader = myCmd.ExecuteReader();
+                DbDataReader myDataReader = myCmd.ExecuteReader();
                 DataTable dt1 = myDataSet.Tables.Add("MyTable");
                 int v = myDataReader.FieldCount;
                 DataTable schema = myDataReader.GetSchemaTable();
@@ -188,7 +186,7 @@ namespace IxmeVio.Net.Dataset
                 cnn = this.NewConnection();
                 cnn.Open();
             }
-            string v = string.Empty;
+            string strReturn = string.Empty;
             try
             {
                 DbDataAdapter da = this.NewDbDataAdapter(sql, cnn);
@@ -197,16 +195,16 @@ namespace IxmeVio.Net.Dataset
             }
             catch (Exception e)
             {
-                v = e.Message;
+                strReturn = e.Message;
             }
             if (this.__cnn == null)
             {
                 cnn.Close();
                 cnn.Dispose();
             }
-            if (!string.IsNullOrEmpty(v))
+            if (!string.IsNullOrEmpty(strReturn))
             {
-                throw new Exception(v);
+                throw new Exception(strReturn);
             }
             return true;
         }

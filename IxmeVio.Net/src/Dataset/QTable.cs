@@ -118,7 +118,7 @@ namespace IxmeVio.Net.Dataset
 
                 // The index is stored boxed as an int, so GetFieldIndex can unbox it directly with
                 // an int cast.
-                mapfields[fieldname.ToLower()] = (object)index;
+                mapfields[fieldname.ToLower()] = index;
 
                 index++;
             }
@@ -138,18 +138,18 @@ namespace IxmeVio.Net.Dataset
             // BaseColumnName. A row with an empty ColumnName is skipped.
             DataTable t = set.Tables["SchemaTable"];
             if (t == null) return;
-            string tempS;
+            string fieldname;
             foreach (DataRow row in t.Rows)
             {
-                tempS = System.Convert.ToString(row["ColumnName"]);
-                if (string.IsNullOrEmpty(tempS)) continue;
-                tempS = tempS.ToLower();
+                fieldname = System.Convert.ToString(row["ColumnName"]);
+                if (string.IsNullOrEmpty(fieldname)) continue;
+                fieldname = fieldname.ToLower();
                 if (System.Convert.ToBoolean(row["IsKey"]))
                 {
-                    mapkeyfields[tempS] = true;
+                    mapkeyfields[fieldname] = true;
                 }
-                mapbasictablename[tempS] = System.Convert.ToString(row["BaseTableName"]);
-                mapbasecolumnname[tempS] = System.Convert.ToString(row["BaseColumnName"]);
+                mapbasictablename[fieldname] = System.Convert.ToString(row["BaseTableName"]);
+                mapbasecolumnname[fieldname] = System.Convert.ToString(row["BaseColumnName"]);
             }
         }
 
@@ -274,8 +274,7 @@ namespace IxmeVio.Net.Dataset
             {
                 if (__datatable == null) return null;
 
-                QFields rf = new QFields(this);
-                return rf;
+                return new QFields(this);
             }
         }
 
@@ -497,8 +496,8 @@ namespace IxmeVio.Net.Dataset
 
             if (!(nIndex < fieldnames.Count)) return false;
 
-            string tempS = fieldnames[nIndex].ToLower();
-            object o = mapkeyfields[tempS];
+            string fieldname = fieldnames[nIndex].ToLower();
+            object o = mapkeyfields[fieldname];
             return !(o == null);
         }
 
@@ -543,7 +542,7 @@ namespace IxmeVio.Net.Dataset
         /// Side effect: every column is renamed to "_0", "_1", and so on after its real name is
         /// written out; WriteToMemoryStream gives the names back after the write.
         /// </summary>
-        private XmlDocument WriteDateFieldsToXML()
+        private XmlDocument WriteFieldsToXML()
         {
             DataTable t = __datatable;
 
@@ -596,12 +595,12 @@ namespace IxmeVio.Net.Dataset
             t.TableName = "R";
 
             MemoryStream ms = new MemoryStream();
-            XmlDocument doc = WriteDateFieldsToXML();
+            XmlDocument doc = WriteFieldsToXML();
 
             // The writer is flushed before WriteXml so the opening tag and field list come first
             // in the stream. The writer is not disposed, since that would close the returned
             // stream.
-            StreamWriter writer = new StreamWriter((Stream)ms);
+            StreamWriter writer = new StreamWriter(ms);
             writer.WriteLine("<Recordset>");
             writer.WriteLine(doc.InnerXml);
             writer.Flush();
@@ -615,7 +614,7 @@ namespace IxmeVio.Net.Dataset
                 curParent.Tables.Remove(t);
             }
             curSet.Tables.Add(t);
-            curSet.WriteXml((Stream)ms);
+            curSet.WriteXml(ms);
             curSet.Tables.Remove(t);
             for (int i = 0; i < t.Columns.Count; i++) t.Columns[i].ColumnName = fieldnames[i];
 

@@ -26,7 +26,7 @@ namespace IxmeVio.Net.Text {
             m_split = split;
         }
 
-        #region ICConnection 成员
+        #region IQConnection 成员
 
         public void Close() {
         }
@@ -55,7 +55,7 @@ namespace IxmeVio.Net.Text {
                 m_split = new char[] { ',', ';', '\t' };
 
                 if (value == null) return;
-                string s = value.ToString();
+                string s = value;
                 if (string.IsNullOrEmpty(s)) return;
 
                 //File=..\util\abc.txt;Split=,|;|\t
@@ -142,7 +142,7 @@ namespace IxmeVio.Net.Text {
 
         #endregion
 
-        #region ICConnection 成员
+        #region IQConnection 成员
 
 
         public System.Data.DataSet ToDataSet() {
