@@ -111,7 +111,7 @@ namespace BackEnd.Tests.IxmeVioNet
                 Find(f, "textBox2").Text = "school";
                 Find(f, "textBox3").Text = "sa";
                 Find(f, "textBox4").Text = "pw";
-                ((Button)Find(f, "buttonX1")).PerformClick();
+                ((Button)Find(f, "buttonOK")).PerformClick();
             });
             Assert.True(db.PopupDlg(0));
             Assert.Equal("a.mdb", shown);
@@ -121,7 +121,7 @@ namespace BackEnd.Tests.IxmeVioNet
             AnswerServerSettings(f =>
             {
                 Find(f, "textBox1").Text = "elsewhere";
-                ((Button)Find(f, "buttonX2")).PerformClick();
+                ((Button)Find(f, "buttonExit")).PerformClick();
             });
             Assert.False(db.PopupDlg(0));
             Assert.Equal(expected, db.ConnStr);

@@ -15,8 +15,8 @@ namespace IxmeVio.Net.Dataset
 
         private void InitializeComponent()
         {
-            this.buttonX2 = new System.Windows.Forms.Button();
-            this.buttonX1 = new System.Windows.Forms.Button();
+            this.buttonExit = new System.Windows.Forms.Button();
+            this.buttonOK = new System.Windows.Forms.Button();
             this.label1 = new System.Windows.Forms.Label();
             this.comboBox1 = new System.Windows.Forms.ComboBox();
             this.label2 = new System.Windows.Forms.Label();
@@ -29,25 +29,25 @@ namespace IxmeVio.Net.Dataset
             this.textBox4 = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
-            // buttonX2
+            // buttonExit
             // 
-            this.buttonX2.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX2.Location = new System.Drawing.Point(261, 160);
-            this.buttonX2.Name = "buttonX2";
-            this.buttonX2.Size = new System.Drawing.Size(75, 23);
-            this.buttonX2.TabIndex = 11;
-            this.buttonX2.Text = "退出";
-            this.buttonX2.Click += new System.EventHandler(this.buttonX2_Click);
+            this.buttonExit.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonExit.Location = new System.Drawing.Point(261, 160);
+            this.buttonExit.Name = "buttonExit";
+            this.buttonExit.Size = new System.Drawing.Size(75, 23);
+            this.buttonExit.TabIndex = 11;
+            this.buttonExit.Text = "退出";
+            this.buttonExit.Click += new System.EventHandler(this.buttonExit_Click);
             // 
-            // buttonX1
+            // buttonOK
             // 
-            this.buttonX1.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX1.Location = new System.Drawing.Point(169, 160);
-            this.buttonX1.Name = "buttonX1";
-            this.buttonX1.Size = new System.Drawing.Size(75, 23);
-            this.buttonX1.TabIndex = 10;
-            this.buttonX1.Text = "确定";
-            this.buttonX1.Click += new System.EventHandler(this.buttonX1_Click);
+            this.buttonOK.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonOK.Location = new System.Drawing.Point(169, 160);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 10;
+            this.buttonOK.Text = "确定";
+            this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
             // 
             // label1
             // 
@@ -149,8 +149,8 @@ namespace IxmeVio.Net.Dataset
             this.Controls.Add(this.label4);
             this.Controls.Add(this.textBox4);
             this.Controls.Add(this.label5);
-            this.Controls.Add(this.buttonX2);
-            this.Controls.Add(this.buttonX1);
+            this.Controls.Add(this.buttonExit);
+            this.Controls.Add(this.buttonOK);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -164,8 +164,8 @@ namespace IxmeVio.Net.Dataset
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Button buttonX2;
-        private System.Windows.Forms.Button buttonX1;
+        private System.Windows.Forms.Button buttonExit;
+        private System.Windows.Forms.Button buttonOK;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.ComboBox comboBox1;
         private System.Windows.Forms.Label label2;

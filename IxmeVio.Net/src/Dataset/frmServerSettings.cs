@@ -26,7 +26,7 @@ namespace IxmeVio.Net.Dataset
             this.textBox4.Text = __conn.__pass;
         }
 
-        private void buttonX1_Click(object sender, EventArgs e)
+        private void buttonOK_Click(object sender, EventArgs e)
         {
             this.DialogResult = DialogResult.OK;
             __conn.__type = this.comboBox1.Text;
@@ -37,7 +37,7 @@ namespace IxmeVio.Net.Dataset
             this.Close();
         }
 
-        private void buttonX2_Click(object sender, EventArgs e)
+        private void buttonExit_Click(object sender, EventArgs e)
         {
             this.Close();
         }
