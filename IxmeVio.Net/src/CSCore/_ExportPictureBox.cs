@@ -204,7 +204,7 @@ namespace IxmeVio.Net.CSCore
             {
                 foreach (string key in param.Keys)
                 {
-                    oReport.SetParameter(key, (string)param[key]);
+                    oReport.SetParameter(key, param[key]);
                 }
             }
             // A report that fails to fill its print buffer is not added, and the list stays
@@ -312,7 +312,7 @@ namespace IxmeVio.Net.CSCore
             bmpCache.Dispose();
 
             cg.Dispose();
-            g.DrawImage((Image)bmpView, 0, 0);
+            g.DrawImage(bmpView, 0, 0);
             bmpView.Dispose();
         }
     }

@@ -22,7 +22,7 @@ public class _ExportToExcel : __Export
             
            if(conn != null)
                 oReport.SetConnection("", conn);
-            IExport1 export = oReport.Export1 as IExport1;
+            IExport1 export = oReport.Export1;
             // Requests that the finished workbook be shown.
             export.ShowWhenFinishExcel = true;
             // The argument 0 is passed through unchanged to ExportToExcel.

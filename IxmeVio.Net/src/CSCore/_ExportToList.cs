@@ -156,7 +156,7 @@ public class _ExportToList
             // position is ignored, and if either part is missing the call returns false.
             if (view == null) return false;
             /*这里的方法还是根据模板定义的字段.因此只支持只包含表头和表体的模板*/
-            IxmeVio.Net.Report.IExport1 export1 = oReport.Export1 as IxmeVio.Net.Report.IExport1;
+            IxmeVio.Net.Report.IExport1 export1 = oReport.Export1;
             int nCount = export1.PartCount;
             IPart partTop = null;
             IPart partBody = null;

@@ -84,7 +84,7 @@ namespace IxmeVio.Net.CSCore
             // A null connection keeps whatever connection the template already has.
             if(conn!=null)oReport.SetConnection("", conn);
             
-            Report.IExport1 thisExport = (Report.IExport1)oReport.Export1;
+            Report.IExport1 thisExport = oReport.Export1;
             int _PartCount = thisExport.PartCount;
             Report.IPart topPart = null;
             Report.IPart bodyPart = null;
@@ -92,7 +92,7 @@ namespace IxmeVio.Net.CSCore
             // line comes from the top part.
             for (Int32 i = 0; i < _PartCount; i++)
             {
-                Report.IPart _Part = (Report.IPart)thisExport.GetPart(i);
+                Report.IPart _Part = thisExport.GetPart(i);
                 _Part.EnableExport = false;
                 // If several parts share a position, the last one wins.
                 if (_Part.Position == Report.enumQPartPosition.enumQPosTop) topPart = _Part;
@@ -102,7 +102,7 @@ namespace IxmeVio.Net.CSCore
             if (bodyPart == null) return false;
             topPart.EnableExport = true;
             bodyPart.EnableExport = true;
-            Report.IExportPrint _m_ExportPrint = (Report.IExportPrint)oReport.ExportPrint;
+            Report.IExportPrint _m_ExportPrint = oReport.ExportPrint;
             if (param != null)
             {
 

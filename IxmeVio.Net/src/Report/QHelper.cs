@@ -37,8 +37,7 @@ namespace IxmeVio.Net.Report
         /// </summary>
         public static bool ZipExportDBToStream(IExport exp, System.IO.Stream stream)
         {
-            Net.Report.IExport exp0 = (Net.Report.IExport)exp;
-            object s = exp0.ExportToDB();
+            object s = exp.ExportToDB();
             //要导出的，都在这里了
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.IO.StreamWriter sw = new System.IO.StreamWriter(ms);
