@@ -201,12 +201,12 @@ public class _ExportToList
             }
             // The result of filling the rows is ignored, so this returns true even when no rows
             // could be added.
-            ExportToTListViewItems(conn, oReport, param, view, view.Items);
+            ExportToListViewItems(conn, oReport, param, view, view.Items);
             return true;
         }
 
 
-        static private bool ExportToTListViewItems(
+        static private bool ExportToListViewItems(
             IQConnection conn, 
             IExport oReport, 
             _ReportParam param, 
@@ -227,10 +227,10 @@ public class _ExportToList
             for (int i = 0; i < dtcolCount; i++)
             {
                 DataColumn col = dt.Columns[i];
-                int fund = FindListColum(view, col.ColumnName);
-                if (fund >= 0)
+                int viewCol = FindListColum(view, col.ColumnName);
+                if (viewCol >= 0)
                     colSet.Add(i);
-                if (fund >= 0) viewCols[fund] = i;
+                if (viewCol >= 0) viewCols[viewCol] = i;
             }
             // With no matching column at all, no items are added.
             if (colSet.Count == 0) return false;
@@ -345,8 +345,8 @@ public class _ExportToList
                     {
                         continue;
                     }
-                    int fund = FindListColum(view, key);
-                    if (fund >= 0) continue;
+                    int viewCol = FindListColum(view, key);
+                    if (viewCol >= 0) continue;
                     string strvalue2 = string.Empty;
                     if (row[i] != null)
                         strvalue2 = row[i].ToString();

@@ -85,24 +85,24 @@ namespace IxmeVio.Net.CSCore
             if(conn!=null)oReport.SetConnection("", conn);
             
             Report.IExport1 thisExport = oReport.Export1;
-            int _PartCount = thisExport.PartCount;
+            int partCount = thisExport.PartCount;
             Report.IPart topPart = null;
             Report.IPart bodyPart = null;
             // Disabling every part first leaves only the top and body enabled below, so the header
             // line comes from the top part.
-            for (Int32 i = 0; i < _PartCount; i++)
+            for (Int32 i = 0; i < partCount; i++)
             {
-                Report.IPart _Part = thisExport.GetPart(i);
-                _Part.EnableExport = false;
+                Report.IPart part = thisExport.GetPart(i);
+                part.EnableExport = false;
                 // If several parts share a position, the last one wins.
-                if (_Part.Position == Report.enumQPartPosition.enumQPosTop) topPart = _Part;
-                if (_Part.Position == Report.enumQPartPosition.enumQPosBody) bodyPart = _Part; 
+                if (part.Position == Report.enumQPartPosition.enumQPosTop) topPart = part;
+                if (part.Position == Report.enumQPartPosition.enumQPosBody) bodyPart = part; 
             }
             if (topPart == null) return false;
             if (bodyPart == null) return false;
             topPart.EnableExport = true;
             bodyPart.EnableExport = true;
-            Report.IExportPrint _m_ExportPrint = oReport.ExportPrint;
+            Report.IExportPrint exportPrint = oReport.ExportPrint;
             if (param != null)
             {
 
@@ -114,11 +114,11 @@ namespace IxmeVio.Net.CSCore
             oReport.ExportToPrintBuffer();
             // This must run after ExportToPrintBuffer, which fills the buffer that is written out
             // with the separator.
-            _m_ExportPrint.ExportToFile(__split, null);
+            exportPrint.ExportToFile(__split, null);
             int j = 0;
             string s = string.Empty;
             // A null result marks the end of the text. An empty string is still added as a line.
-            while ((s = _m_ExportPrint.GetExportText(j))!=null)
+            while ((s = exportPrint.GetExportText(j))!=null)
             {
                 ary.Add(s);
                 j++;

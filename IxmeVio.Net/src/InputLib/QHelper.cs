@@ -64,24 +64,24 @@ namespace IxmeVio.Net.InputLib
         /// <returns></returns>
         public string FormatValue(string fieldname, object val)
         {
-            System.Type _FieldType = FieldsType(fieldname);
+            System.Type fieldType = FieldsType(fieldname);
 
-            if (_FieldType == typeof(string) && val == null)
+            if (fieldType == typeof(string) && val == null)
                 return string.Empty;
 
-            if (_FieldType == typeof(double) && val == null)
+            if (fieldType == typeof(double) && val == null)
                 return "0";
 
-            if (_FieldType == typeof(float) && val == null)
+            if (fieldType == typeof(float) && val == null)
                 return "0";
 
-            if (_FieldType == typeof(decimal) && val == null)
+            if (fieldType == typeof(decimal) && val == null)
                 return "0";
 
-            if (_FieldType == typeof(double) && val == null)
+            if (fieldType == typeof(double) && val == null)
                 return "0";
 
-            if (_FieldType == typeof(DateTime) && val == null)
+            if (fieldType == typeof(DateTime) && val == null)
                 return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             if (val is DateTime)
