@@ -192,7 +192,7 @@ namespace IxmeVio.Net.InputCS
         }
         public void LoadFromXML(string xml, IxmeVio.Net.IData.IQConnection conn)
         {
-            LoadFromXML(xml, (Dictionary<string, string>)null, conn);
+            LoadFromXML(xml, null, conn);
         }
         public void LoadFromXML(string xml, Dictionary<string, string> param, IxmeVio.Net.IData.IQConnection conn)
         {
@@ -238,14 +238,12 @@ namespace IxmeVio.Net.InputCS
                 if (!ReferenceEquals(arg.__item,e.__item)) continue;
                 e.__fieldNewVals.Clear();
                 e.__fieldOldVals.Clear();
-                foreach (object olddatafldobj in arg.__fieldOldVals.Keys)
+                foreach (object key in arg.__fieldOldVals.Keys)
                 {
-                    object key = olddatafldobj;
                     e.__fieldOldVals[key] = arg.__fieldOldVals[key];
                 }
-                foreach (object newdatafldobj in arg.__fieldNewVals.Keys)
+                foreach (object key in arg.__fieldNewVals.Keys)
                 {
-                    object key = newdatafldobj;
                     e.__fieldNewVals[key] = arg.__fieldNewVals[key];
                 }
                 return;

@@ -146,7 +146,7 @@ namespace IxmeVio.Net.InputCS
             // 0.5. Only the ratios between rows matter to the layout.
             foreach (float fi in rowInfo)
             {
-                f = (float)fi;
+                f = fi;
                 layout.RowStyles.Add(
                     new RowStyle(
                     SizeType.Percent,
@@ -170,7 +170,7 @@ namespace IxmeVio.Net.InputCS
             fLast = 0;
             foreach (float fi in colInfo)
             {
-                f = (float)fi;
+                f = fi;
                 layout.ColumnStyles.Add(
                     new ColumnStyle(
                     SizeType.Percent,
@@ -835,16 +835,13 @@ namespace IxmeVio.Net.InputCS
                 return;
             fieldNewVals.Clear();
             fieldOldVals.Clear();
-            object o;
             foreach (object k in e.__fieldNewVals.Keys)
             {
-                o = k;
-                fieldNewVals[o] = e.__fieldNewVals[o];
+                fieldNewVals[k] = e.__fieldNewVals[k];
             }
             foreach (object k in e.__fieldOldVals.Keys)
             {
-                o = k;
-                fieldOldVals[o] = e.__fieldOldVals[o];
+                fieldOldVals[k] = e.__fieldOldVals[k];
             }
         }
 

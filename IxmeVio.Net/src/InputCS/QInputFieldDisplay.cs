@@ -10,7 +10,7 @@ namespace IxmeVio.Net.InputCS
         /// Returns null when the field's show type matches no known control, and nothing is added
         /// to the parent.
         /// </summary>
-        internal static IFieldDisplay Create(Control parent,InputHelper info,EditField field,Object @oValue)
+        internal static IFieldDisplay Create(Control parent,InputHelper info,EditField field,Object oValue)
         {
              IFieldDisplay c = NewDisplayControl(field);
              if (c == null) return null;
@@ -109,7 +109,7 @@ namespace IxmeVio.Net.InputCS
         }
 
         public override System.Windows.Forms.Control getControl() {
-            return (Control)textBox1;
+            return textBox1;
         }
     }
 
@@ -141,7 +141,7 @@ namespace IxmeVio.Net.InputCS
         }
 
         public override System.Windows.Forms.Control getControl() {
-            return (Control)dateTimePicker1;
+            return dateTimePicker1;
         }
     }
 
