@@ -112,7 +112,7 @@ namespace IxmeVio.Net.InputCS
             this.FormBorderStyle = __info.EnableResize ? FormBorderStyle.Sizable : FormBorderStyle.FixedDialog;
 
             // ReadOnly only takes effect here, so setting it after a LoadData call does not change
-            // the loaded view; the DataEditForm(item, info) constructor loads in Form2_Load.
+            // the loaded view; the DataEditForm(item, info) constructor loads in DataEditForm_Load.
             __info.EditViewLoad(__item, this, null, __readonly);
 
             ResizeMeByQReport();
@@ -136,7 +136,7 @@ namespace IxmeVio.Net.InputCS
         }
 
         private bool __loadonload = false;
-        private void Form2_Load(object sender, EventArgs e)
+        private void DataEditForm_Load(object sender, EventArgs e)
         {
             // The item's Tag, if it holds a string dictionary, is the record being edited. A null
             // item or any other Tag means add mode.
@@ -191,7 +191,7 @@ namespace IxmeVio.Net.InputCS
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "FormEditView";
-            this.Load += new System.EventHandler(this.Form2_Load);
+            this.Load += new System.EventHandler(this.DataEditForm_Load);
             this.ResumeLayout(false);
 
         }

@@ -257,8 +257,8 @@ namespace IxmeVio.Net.InputCS
             // cut the last entry.
             System.Text.StringBuilder sWidth = new System.Text.StringBuilder(1024);
             GetPrivateProfileString(IniSect, "editlistcolumwidth", "", sWidth, 1024, __inifile);
-            string inifile = sWidth.ToString();
-            string[] ss = inifile.Split(';');
+            string widths = sWidth.ToString();
+            string[] ss = widths.Split(';');
             foreach (string s in ss)
             {
                 // Commas count as '='. An entry with three parts sets width 0, and one with two
