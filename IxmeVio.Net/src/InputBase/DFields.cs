@@ -288,12 +288,12 @@ namespace IxmeVio.Net.InputBase
                         continue;
                     }
 
-                    long top, col2;
-                    for (top = f.X0; top <= f.X1; top++)
+                    long x, y;
+                    for (x = f.X0; x <= f.X1; x++)
                     {
-                        for (col2 = f.Y0; col2 <= f.Y1; col2++)
+                        for (y = f.Y0; y <= f.Y1; y++)
                         {
-                            long lptag = (top << 32) + col2;
+                            long lptag = (x << 32) + y;
                             prepare[lptag] = 999;
                         }
                     }

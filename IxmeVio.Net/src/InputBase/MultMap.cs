@@ -288,9 +288,9 @@ namespace IxmeVio.Net.InputBase
             {
                 strs.Add(step.SQL);
             }
-            int cocunt = strs.Count;
+            int count = strs.Count;
             string str = string.Empty;
-            if (cocunt == 0)
+            if (count == 0)
             {
                 return string.Empty; //找不到对象
             }
@@ -305,7 +305,7 @@ namespace IxmeVio.Net.InputBase
                     break;
                 }
             }
-            if (cocunt > ind)
+            if (count > ind)
                 str = strs[ind]; //前面是取值语句，本语句为取名语句
             for (int i = 0; i < ind; i++)
             {
@@ -314,7 +314,7 @@ namespace IxmeVio.Net.InputBase
                 if (vstr != null) vstr = vstr.Replace("'", "''");
                 str = str.Replace("[" + kstr + "]", vstr);
             }
-            if (cocunt == 1)
+            if (count == 1)
                 str = strs[0]; //只有一条语句。名值直接在语台中获取
             return str;
         }

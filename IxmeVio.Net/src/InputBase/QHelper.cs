@@ -229,7 +229,7 @@ namespace IxmeVio.Net.InputBase
             for (int i = 0; i < iCount; i++)
             {
                 if (same != true) break;
-                IQField fld = (IQField)flds[i];
+                IQField fld = flds[i];
                 if (!ContainsKey(ncold, fld.Name)) { same = false; }
                 if (fld.IsKeyColum != Convert.ToBoolean(ncold[fld.Name])) { same = false; }
             }
