@@ -514,6 +514,23 @@ namespace IxmeVio.Net.InputCS
             shows.Clear();
         }
 
+        /// <summary>
+        /// The show fields that have a column: a repeated caption has none (see ListViewInitHeader).
+        /// </summary>
+        private static List<ShowField> ColumnShowFields(List<ShowField> shows)
+        {
+            List<ShowField> columns = new List<ShowField>();
+            List<string> captions = new List<string>();
+            foreach (ShowField field in shows)
+            {
+                if (captions.Contains(field.CaptionText))
+                    continue;
+                captions.Add(field.CaptionText);
+                columns.Add(field);
+            }
+            return columns;
+        }
+
         private string FormatValue(object o, string format)
         {
             if (o == null)
@@ -578,17 +595,13 @@ namespace IxmeVio.Net.InputCS
             IQRecordset rds = this.InputLib.Recordset as IQRecordset;
             IQConnection conn = this.InputLib.GetDataBase(string.Empty) as IQConnection;
             List<ShowField> shows = ShowFields;
+            List<ShowField> columns = ColumnShowFields(shows);
             int nLen = view.Columns.Count;
             while (!rds.EOF)
             {
                 ListViewItem item = null;
-                List<string> captions = new List<string>();
-                foreach (ShowField field in shows)
+                foreach (ShowField field in columns)
                 {
-                    // A repeated caption has no column of its own (see ListViewInitHeader).
-                    if (captions.Contains(field.CaptionText))
-                        continue;
-                    captions.Add(field.CaptionText);
                     string sValue = GetShowFieldValue(field,  conn,  rds);
                     if (item == null)
                     {
@@ -783,15 +796,10 @@ namespace IxmeVio.Net.InputCS
             if (listView1.Columns.Count < subIndex)
                 subIndex = listView1.Columns.Count;
             int index = 0;
-            List<string> captions = new List<string>();
-            foreach (ShowField field in shows)
+            foreach (ShowField field in ColumnShowFields(shows))
             {
                 if (index >= subIndex)
                     break;
-                // A repeated caption has no column of its own (see ListViewInitHeader).
-                if (captions.Contains(field.CaptionText))
-                    continue;
-                captions.Add(field.CaptionText);
                 object oValue = FieldValueGetNew(field.Context);
                 string sValue = GetShowFieldValue(field, conn, oValue);
                 while (item.SubItems.Count <= index)
