@@ -86,7 +86,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Red;
-				cell.Text=HttpUtility.HtmlEncode(error);
+				cell.Text=ContentEncoder.HtmlEncode(error);
 			}
 			string tip=StateArgs["ADD_TIP"];
 			if(tip!=null)//表示是返回的编辑信息
@@ -97,7 +97,7 @@ namespace IxmeVio.Net.WebInput
 				table1.Rows.Add(row);
 
 				cell.ForeColor=Color.Blue;
-				cell.Text=HttpUtility.HtmlEncode(tip);
+				cell.Text=ContentEncoder.HtmlEncode(tip);
 			}
 
 			MyControl.Controls.Add(table1);
