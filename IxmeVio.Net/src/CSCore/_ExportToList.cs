@@ -229,8 +229,10 @@ public class _ExportToList
                 DataColumn col = dt.Columns[i];
                 int viewCol = FindListColum(view, col.ColumnName);
                 if (viewCol >= 0)
+                {
                     colSet.Add(i);
-                if (viewCol >= 0) viewCols[viewCol] = i;
+                    viewCols[viewCol] = i;
+                }
             }
             // With no matching column at all, no items are added.
             if (colSet.Count == 0) return false;
